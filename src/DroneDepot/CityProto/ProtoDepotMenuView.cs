@@ -1,0 +1,129 @@
+using System;
+using System.Collections.Generic;
+using TMPro;
+using UnityEngine;
+using Vodeo;
+
+namespace DroneDepot.CityProto
+{
+    /// <summary>
+    /// Depot detail menu. Pooled square and route views are reused across ShowDepot calls instead
+    /// of being rebuilt.
+    /// </summary>
+    public class ProtoDepotMenuView : OpenCloseView
+    {
+        public Action<uint> onBuildDps;
+        public Action<uint> onBuildBlimpDps;
+        public Action<uint> onBuildResearch;
+        public Action<uint> onAddRoute;
+        public Action<uint> onSquareUpgrade;
+        public Action<uint> onSquareDestroy;
+        public Action<uint> onRouteAddBlimp;
+        public Action<uint> onRouteRemoveBlimp;
+
+        public TMP_Text nameText;
+        public TMP_Text detailText1;
+        public TMP_Text detailText2;
+        public TMP_Text upkeepText;
+        public ToggleButton closeButton;
+
+        public ToggleButton buildDpsButton;
+        public ToggleButton buildBlimpDpsButton;
+        public ToggleButton buildResearchButton;
+        public ToggleButton addRouteButton;
+
+        public PrefabPool squarePool;
+        public PrefabPool routePool;
+
+        List<ProtoSquareView> squares = new List<ProtoSquareView>();
+        List<ProtoRouteView> routes = new List<ProtoRouteView>();
+
+        /// <summary>
+        /// Set by ShowDepot. The button handlers read it at click time, so they act on the depot
+        /// shown last.
+        /// </summary>
+        public uint depotId { get; private set; }
+
+        protected override void OnEnable()
+        {
+            base.OnEnable();
+
+            // Handlers are assigned rather than added, so re-enabling replaces them instead of
+            // stacking them.
+            closeButton.onConfirm = () => Close();
+            buildDpsButton.onConfirm = () => onBuildDps?.Invoke(depotId);
+            buildBlimpDpsButton.onConfirm = () => onBuildBlimpDps?.Invoke(depotId);
+            buildResearchButton.onConfirm = () => onBuildResearch?.Invoke(depotId);
+            addRouteButton.onConfirm = () => onAddRoute?.Invoke(depotId);
+        }
+
+        protected override void OnDisable()
+        {
+            base.OnDisable();
+
+            closeButton.onConfirm = null;
+            buildDpsButton.onConfirm = null;
+            buildBlimpDpsButton.onConfirm = null;
+            buildResearchButton.onConfirm = null;
+            addRouteButton.onConfirm = null;
+        }
+
+        public void ShowDepot(DepotData data)
+        {
+            // A depot with suppliers shows "Infinite" available DPS instead of its stored number.
+            string text0 = data.hasSuppliers ? "Infinite" : data.availableDps.ToString("n2");
+            // "n2" gives group separators and two decimals; for example, 1234.5 shows as 1,234.50.
+            string text1 = $"Local DPS:\t\t\t<b>{data.localDps.ToString("n2")}</b>";
+            string text2 = $"Blimp DPS:\t\t<b>{data.blimpDps.ToString("n2")}</b>";
+            string text3 = $"Research:\t\t\t<b>{data.rps.ToString("n2")}</b>";
+            string text4 = $"Available DPS:\t\t<b>{text0}</b>";
+            string text5 = $"Generated DPS:\t\t<b>{data.generatedDps.ToString("n2")}</b>";
+            string text6 = $"Demand DPS:\t\t<b>{data.demandDps.ToString("n2")}</b>";
+            string text7 = $"Upkeep Cost:\t\t<b>${data.upkeep.ToString("n2")}/sec</b>";
+
+            depotId = data.id;
+            nameText.text = data.name;
+            detailText1.text = $"{text1}\n{text2}\n{text3}";
+            detailText2.text = $"{text4}\n{text5}\n{text6}";
+            upkeepText.text = $"{text7}";
+
+            // Views are reused by index, and a new one is spawned only when the list is shorter
+            // than the data. Each spawned view forwards its callbacks to this menu's events.
+            for (int i = 0; i < data.squares.Length; i++)
+            {
+                if (squares.Count <= i)
+                {
+                    var sqViewu = squarePool.Spawn<ProtoSquareView>();
+                    sqViewu.onUpgrade = (id) => onSquareUpgrade?.Invoke(id);
+                    sqViewu.onDestroy = (id) => onSquareDestroy?.Invoke(id);
+                    squares.Add(sqViewu);
+                }
+                squares[i].ShowSquare(data.squares[i]);
+            }
+            // Views past the new data length go back to the pool and are dropped from the list.
+            for (int i = data.squares.Length; i < squares.Count; i--, i++)
+            {
+                squarePool.Despawn<ProtoSquareView>(squares[i]);
+                squares.Remove(squares[i]);
+            }
+
+            // Routes follow the same reuse-by-index scheme as squares.
+            for (int i = 0; i < data.routes.Length; i++)
+            {
+                if (routes.Count <= i)
+                {
+                    var sqViewu = routePool.Spawn<ProtoRouteView>();
+                    sqViewu.onAddBlimp = (id) => onRouteAddBlimp?.Invoke(id);
+                    sqViewu.onRemoveBlimp = (id) => onRouteRemoveBlimp?.Invoke(id);
+                    routes.Add(sqViewu);
+                }
+                routes[i].ShowRoute(data.routes[i]);
+            }
+            for (int i = data.routes.Length; i < routes.Count; i--, i++)
+            {
+                routePool.Despawn<ProtoRouteView>(routes[i]);
+                routes.Remove(routes[i]);
+            }
+        }
+    }
+}

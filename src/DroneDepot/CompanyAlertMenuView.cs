@@ -1,0 +1,15 @@
+using UnityEngine;
+using UnityEngine.UI;
+using TMPro;
+using NaughtyAttributes;
+using Galnefen;
+
+namespace DroneDepot {
+/// <summary>
+/// Empty subclass; CompanyAlertMenuController casts its view to this type.
+/// </summary>
+public class CompanyAlertMenuView : AlertMenuView {
+
+}
+
+} // namespace

@@ -1,0 +1,17 @@
+namespace DroneDepot
+{
+    /// <summary>
+    /// Groups structures for build menus.
+    /// </summary>
+    public enum StructureCategory
+    {
+        None,
+        Conveyor,
+        Stations,
+        Technology,
+        HumanSupport,
+        Storage,
+        Static,
+        Other
+    }
+}
