@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
-using Galnefen;
+using Vodeo;
 
 /// <summary>
 /// HOW TO USE EXAMPLE:

@@ -1,6 +1,6 @@
 using System;
 using UnityEngine;
-using Galnefen;
+using Vodeo;
 
 public class TimeMenuView : MonoBehaviour
 {

@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 using ClipperLib;
-using Galnefen;
+using Vodeo;
 
 /// <summary>
 /// Draws each path as a thickened line mesh in the graphic's colour.

@@ -17,7 +17,7 @@ namespace DroneDepot
         public class CategoryToggle
         {
             public StructureCategory category;
-            public Galnefen.ToggleButton toggle;
+            public Vodeo.ToggleButton toggle;
         }
 
         public Action<StructureCategory> onSelectCategory;
@@ -27,8 +27,8 @@ namespace DroneDepot
         public StructureCategory displayingCategory { get; private set; }
         public StructureCategory defaultCategory = StructureCategory.Conveyor;
 
-        public Galnefen.OpenCloseView categoryView;
-        public Galnefen.OpenCloseView structureListView;
+        public Vodeo.OpenCloseView categoryView;
+        public Vodeo.OpenCloseView structureListView;
         public List<CategoryToggle> toggles;
 
         public PrefabPool stuctureViewPool;

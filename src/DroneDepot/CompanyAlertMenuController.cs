@@ -1,5 +1,5 @@
-using Galnefen;
-using Galnefen.GameDesign.Events;
+using Vodeo;
+using Vodeo.GameDesign.Events;
 
 namespace DroneDepot {
 public class CompanyAlertMenuController : AlertMenuController {

@@ -2,7 +2,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using TMPro;
 using NaughtyAttributes;
-using Galnefen;
+using Vodeo;
 
 namespace DroneDepot {
 /// <summary>

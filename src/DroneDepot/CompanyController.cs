@@ -1,9 +1,9 @@
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
-using Galnefen;
-using Galnefen.GameDesign.Events;
-using Galnefen.GameDesign.Resources;
+using Vodeo;
+using Vodeo.GameDesign.Events;
+using Vodeo.GameDesign.Resources;
 using NaughtyAttributes;
 using UnityEngine;
 using UnityEngine.UI;
@@ -18,7 +18,7 @@ public class TimeState {
 }
 
 public class CompanyState {
-	public Galnefen.GameDesign.Resources.Resource money { get; private set; }
+	public Vodeo.GameDesign.Resources.Resource money { get; private set; }
 	public List<DepotState> depots { get; private set; }
 	public List<HumanState> humans { get; private set; }
 	public uint time { get; set; } // in minutes
@@ -31,7 +31,7 @@ public class CompanyState {
 	public int currentday;
 
 	public CompanyState() {
-		money = new Galnefen.GameDesign.Resources.Resource(0, aMax: -1);
+		money = new Vodeo.GameDesign.Resources.Resource(0, aMax: -1);
 		// Lets wages and hire bonuses push cash below zero, which the negative alert relies on.
 		money.canGoNegative = true;
 		depots = new List<DepotState>();

@@ -1,6 +1,6 @@
 using UnityEngine;
 using UnityEngine.Rendering;
-using Galnefen;
+using Vodeo;
 
 namespace DroneDepot
 {

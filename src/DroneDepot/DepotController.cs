@@ -444,7 +444,7 @@ namespace DroneDepot
             structure.SetRotation(pendingStructure.rotation);
             structure.Spawn(pendingStructure.prefab, pendingStructure.cell, Vector3Int.zero);
 
-            if (structure.zoneType != ZoneType.None)
+            if (structure.zoneType != DepotZone.Type.None)
             {
                 // This modifies the array from zoneCoords in place, so repeated builds may
                 // compound the rotation if it is shared.

@@ -25,7 +25,7 @@ namespace DroneDepot
             // never considered by a targeted search.
             if (targetId != null)
             {
-                searchingObjects = Galnefen.VoHelp.ShuffleList(container.GetObjects());
+                searchingObjects = Vodeo.VoHelp.ShuffleList(container.GetObjects());
                 searchingIndex = 0;
             }
         }

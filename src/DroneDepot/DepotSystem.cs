@@ -377,7 +377,7 @@ namespace DroneDepot
             }
         }
         public void AddBlimp(int route) {
-            ComponentIndex<CompanyComponent> playerIndex = companyPool.GetIndices().Read(player);
+            ComponentIndex<CompanyComponent> playerIndex = companyPool.GetIndices().Read(this.player);
 
             ComponentAccessor<CompanyComponent> company = companyPool.GetComponents();
 
@@ -510,7 +510,7 @@ namespace DroneDepot
             }
         }
         public void AddRoute(int home, int destination) {
-            ComponentIndex<CompanyComponent> playerIndex = companyPool.GetIndices().Read(player);
+            ComponentIndex<CompanyComponent> playerIndex = companyPool.GetIndices().Read(this.player);
 
             ComponentAccessor<CompanyComponent> company = companyPool.GetComponents();
 
@@ -1214,7 +1214,7 @@ namespace DroneDepot
                             depot.loadingRoute++;
                             // loadingRoute wraps by the current route count, so removing routes
                             // cannot index past the end of the list.
-                            depot.loadingRoute %= routelists.GetListLength(routeListIndex);
+                            depot.loadingRoute %= (ushort)routelists.GetListLength(routeListIndex);
 
                             Entity route_entity = routelists.Read(routeListIndex, depot.loadingRoute).entity;
 

@@ -575,7 +575,7 @@ namespace DroneDepot
 
                 if (highlightEntity is Structure structure)
                 {
-                    structure.ShowSlots(grayOut: false);
+                    structure.ShowSlots();
                 }
             }
         }
@@ -776,7 +776,7 @@ namespace DroneDepot
 
                 foreach (var s in Structure.allStructures)
                 {
-                    s.ShowSlots(grayOut: false);
+                    s.ShowSlots();
                 }
             }
             else

@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using System;
 using UnityEngine;
-using Galnefen;
+using Vodeo;
 using System.Linq;
 using Object = UnityEngine.Object;
 using System.Threading.Tasks;

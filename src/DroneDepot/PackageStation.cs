@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
-using Galnefen;
+using Vodeo;
 using System.Linq;
 using System;
 using System.Threading.Tasks;

@@ -1,5 +1,5 @@
 using UnityEngine;
-using Galnefen;
+using Vodeo;
 using System;
 using System.Threading.Tasks;
 

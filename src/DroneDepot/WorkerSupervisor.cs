@@ -193,7 +193,7 @@ namespace DroneDepot
             }
             catch (Exception e)
             {
-                Galnefen.AsyncUtils.HandleException(e);
+                Vodeo.AsyncUtils.HandleException(e);
             }
         }
         private bool isValidInput(DepotObject depotObject)

@@ -1,0 +1,9 @@
+namespace DroneDepot
+{
+    /// <summary>
+    /// Marks objects a delivery drone carries away.
+    /// </summary>
+    public interface IDeliverable
+    {
+    }
+}

@@ -1,0 +1,19 @@
+// Stand-in for UnityEngine's Ray (Unity engine): an origin and a normalized direction.
+namespace UnityEngine
+{
+    public struct Ray
+    {
+        public Ray(Vector3 origin, Vector3 direction)
+        {
+            this.origin = origin;
+            this.direction = direction.normalized;
+        }
+
+        public Vector3 origin { get; }
+        public Vector3 direction { get; }
+
+        public Vector3 GetPoint(float distance) => origin + direction * distance;
+
+        public override string ToString() => "Origin: " + origin + ", Dir: " + direction;
+    }
+}
