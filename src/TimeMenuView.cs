@@ -32,5 +32,6 @@ public class TimeMenuView : MonoBehaviour
     public void SetTimeMode(int timeModeIndex)
     {
         timeToggles[timeModeIndex].isOn = true;
+        onSetTimeMode?.Invoke(timeModeIndex);
     }
 }

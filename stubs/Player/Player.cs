@@ -456,15 +456,16 @@ namespace Player
             {
                 s += "(disabled)";
             }
-            if (c is Selectable sel && !sel.IsInteractable())
+            if (c is Selectable sel && !sel.IsInteractable() || c is ToggleButton && !CanvasGroup.GroupsAllowInteraction(c.gameObject))
             {
                 s += "(not interactable)";
             }
-            if (c is Toggle toggle && toggle.isOn)
+            if (c is Toggle toggle && toggle.isOn || c is ToggleButton tb2 && tb2.isOn)
             {
                 s += "(on)";
             }
-            if (c is Graphic g && g.meshVertexCount > 0 && !(c is TMP_Text || c is UnityEngine.UI.Text))
+            // The mesh of a graphic the game draws itself (like the line renderer).
+            if (c is Graphic g && !(c is Image || c is TMP_Text || c is UnityEngine.UI.Text))
             {
                 s += $"({g.meshVertexCount} verts)";
             }

@@ -10,7 +10,7 @@ namespace Vodeo
 {
     public class ToggleButton : MonoBehaviour, IPointerClickHandler
     {
-        // Raised by a left click, and when code turns the button on (so a programmatic select acts like one).
+        // Raised by a left click.
         [NonSerialized] public Action onConfirm;
 
         // Raised whenever isOn changes, by a click or by code.
@@ -24,7 +24,7 @@ namespace Vodeo
         public bool isOn
         {
             get => m_IsOn;
-            set => SetOn(value, true);
+            set => SetOn(value);
         }
 
         bool interactable => isActiveAndEnabled && CanvasGroup.GroupsAllowInteraction(gameObject);
@@ -62,12 +62,12 @@ namespace Vodeo
             }
             if (!(m_IsOn && group != null && !group.allowSwitchOff))
             {
-                SetOn(!m_IsOn, false);
+                SetOn(!m_IsOn);
             }
             onConfirm?.Invoke();
         }
 
-        void SetOn(bool value, bool confirm)
+        void SetOn(bool value)
         {
             if (m_IsOn == value)
             {
@@ -79,10 +79,6 @@ namespace Vodeo
             }
             m_IsOn = value;
             onToggle?.Invoke(value);
-            if (value && confirm)
-            {
-                onConfirm?.Invoke();
-            }
         }
     }
 
