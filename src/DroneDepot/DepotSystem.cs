@@ -85,7 +85,7 @@ namespace DroneDepot
             this.gameplayVariables = gameplayVariables;
             this.player = player;
 
-            lastTime = 0.0f;
+            lastTime = Time.time;
 
             scheduleQueue = new NativePriorityQueue<Entity>(queuesize, Allocator.Persistent);
         }
@@ -465,7 +465,7 @@ namespace DroneDepot
 
                     // An idle blimp is removed first: one that is at home with nothing aboard.
                     // Next comes any blimp that is not outgoing, and otherwise the first in the
-                    // list.
+                    // list that is not the loading blimp.
                     if (blimpcomp.outgoing == 0 && blimpcomp.loadedDeliveries == 0) {
                         blimps.RemoveElement(blimpelemindex, i);
 
@@ -499,9 +499,12 @@ namespace DroneDepot
                     }
                 }
 
-                Entity blimp = blimps.Read(blimpelemindex, 0).entity;
+                // The loading blimp is kept, so the route never holds a removed loader.
+                int first = blimps.Read(blimpelemindex, 0).entity == route_component.loadingBlimp ? 1 : 0;
 
-                blimps.RemoveElement(blimpelemindex, 0);
+                Entity blimp = blimps.Read(blimpelemindex, first).entity;
+
+                blimps.RemoveElement(blimpelemindex, first);
 
                 blimpPool.DestroyComponent(blimp);
                 meshPoolBlimps.DestroyComponent(blimp);
