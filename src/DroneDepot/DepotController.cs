@@ -280,7 +280,7 @@ namespace DroneDepot
             }
 
             //Structure is addable:
-            if (pendingStructure.prefab is IDepotObjectContainer && (pendingStructure.prefab as IDepotObjectContainer).CanAddObject(cell.depotObject, Vector3Int.zero))
+            if (pendingStructure.gameObject.GetComponent<Structure>() is IDepotObjectContainer container && container.CanAddObject(cell.depotObject, Vector3Int.zero))
             {
                 // Taken off the cell before building so the cell does not hold the object twice.
                 cell.RemoveObject(depotObject);

@@ -42,8 +42,8 @@ namespace DroneDepot
             // The drone is unspawned and destroyed before the pad itself is unspawned.
             if (drone != null)
             {
-                drone.Unspawn();
                 Destroy(drone.gameObject);
+                drone.Unspawn();
             }
 
             base.Unspawn();
