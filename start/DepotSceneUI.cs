@@ -184,8 +184,10 @@ public static partial class DepotScene
         view.connectionsView = lines.Add<LogisticsConnectionsView>();
         view.connectionsView.lines = lines.Add<UILinesRenderer>();
         view.connectionsView.lines.raycastTarget = false;
+        view.connectionsView.lines.paths = new List<UILinesRenderer.PathWrapper>();
         view.previewLineRenderer = UI("Preview", layer, 0, 0, canvas.sizeDelta.x, canvas.sizeDelta.y).Add<UILinesRenderer>();
         view.previewLineRenderer.raycastTarget = false;
+        view.previewLineRenderer.paths = new List<UILinesRenderer.PathWrapper>();
         var nodes = UI("Nodes", layer, 0, 0, canvas.sizeDelta.x, canvas.sizeDelta.y);
         view.inputPool = NodePool(nodes, "InputNode");
         view.outputPool = NodePool(nodes, "OutputNode");
