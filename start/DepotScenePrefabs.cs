@@ -222,12 +222,13 @@ public static partial class DepotScene
         input.supervisor = Supervisor(input);
         input.supervisor.transportSlots.Add(input.slot);
 
-        // Workers take from the output side; nobody is assigned there.
+        // Workers take from the output side, where items stop; nobody is assigned there.
         var output = Belt(NewStructure<ConveyorOutput>(p, "ConveyorOutput", StructureCategory.Conveyor, "Conveyor Output", 100, StructureValidLocation.Any, 0, 0.4f));
         output.slot = Slot(output, "Slot", -1, 0, false);
         output.connectionNode = Node(output, ConnectionNode.NodeType.Output);
         output.supervisor = Supervisor(output);
         output.supervisor.transportSlots.Add(output.slot);
+        output.stopObjects = true;
 
         var driver = NewStructure<Driver>(p, "Driver", StructureCategory.Conveyor, "Driver", 200, StructureValidLocation.Any);
         driver.materials = new[] { Mat("LightGreen"), Mat("LightYellow"), Mat("LightRed") };
@@ -238,11 +239,12 @@ public static partial class DepotScene
         pusher.animator = pusher.Add<Animator>();
         pusher.cooldown = 1;
 
-        // Stations.
+        // Stations; the belt ones hold their item (stopObjects) and pass it on themselves.
         var scanner = Belt(NewStructure<ScanningStation>(p, "ScanningStation", StructureCategory.Stations, "Scanning Station", 600, StructureValidLocation.Inside, 2));
         scanner.workerSlot = Slot(scanner, "Slot", -1, 0, true);
         scanner.supervisor = Supervisor(scanner);
         scanner.supervisor.operateSlots.Add(scanner.workerSlot);
+        scanner.stopObjects = true;
 
         var station = NewStructure<PackageStation>(p, "PackageStation", StructureCategory.Stations, "Package Station", 600, StructureValidLocation.Inside, 2);
         station.workerSlotPackaging = Slot(station, "PackagingSlot", 1, 0, true);
@@ -259,6 +261,7 @@ public static partial class DepotScene
         beltStation.workerSlot = Slot(beltStation, "Slot", -1, 0, true);
         beltStation.supervisor = Supervisor(beltStation);
         beltStation.supervisor.operateSlots.Add(beltStation.workerSlot);
+        beltStation.stopObjects = true;
         beltStation.packagePrefab = p.package;
 
         var pad = NewStructure<DronePad>(p, "DronePad", StructureCategory.Stations, "Drone Pad", 800, StructureValidLocation.Outside, 1, 0.2f);

@@ -136,6 +136,7 @@ namespace DroneDepot
             delivery.Unspawn();
             Destroy(delivery.gameObject);
             CompanyController.I.state.money.Gain(pay);
+            OrderPool.I.orderMenuController.onOrderFulfilled?.Invoke(OrderPool.I.GetOrderForProduct(((Package)delivery).productIDs.First()));
             if (pad != null)
             {
                 CompanyController.I.depot.view.ShowStamp(string.Format("+{0}D", pay), pad.GetCell().coords);

@@ -103,6 +103,7 @@ namespace DroneDepot
       }
       // Order is removed only after all its products are processed.
       orderPool.allOrders.Remove(order);
+      orderPool.orderMenuView.GenerateText();
     }
 
   }

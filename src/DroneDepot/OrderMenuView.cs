@@ -35,7 +35,7 @@ namespace DroneDepot
     public void GenerateText()
     {
       // Entries from the previous call go to ClearPrefabs first; this runs whenever an order is
-      // added or its rating drops.
+      // added, fulfilled or its rating drops.
       menu.ClearPrefabs(generatedObjects);
       // Create the text for each
       GameObject content = GetComponentInChildren<ScrollRect>(true).content.gameObject;
