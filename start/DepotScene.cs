@@ -2,9 +2,9 @@
 // scene would hold it: the camera rig and grab spring, the company with its time and alert menus, the supplier,
 // product and order pools, the canvas with every depot menu, the menu controllers, and the depot itself, woken in
 // that order (the depot loads StreamingAssets/SaveData/startlayout.txt as it wakes, which needs the rest).
-// Inspector values are set so each job plays in minutes: a tick is a quarter second (a month is 3 minutes at
-// normal speed, 18 seconds at x10), orders come soon after products are scanned, and money moves through the
-// alerts: 20,000D less the start layout's 3,200D; all seven suppliers' bonuses pass the high mark (19,500D);
+// Inspector values are set so each job plays in minutes: a tick is a quarter second, at most one a frame (a
+// month is 192 seconds at normal speed, 24 at x10), orders come soon after products are scanned, and money moves
+// through the alerts: 20,000D less the start layout's 3,200D; all seven suppliers' bonuses pass the high mark (19,500D);
 // the power bill (1D a unit, 3,600D a month for the start layout) brings it under the low mark (12,000D) in two
 // months and below zero in five.
 using System.Collections.Generic;
