@@ -129,6 +129,7 @@ namespace DroneDepot
     {
       // Integer Random.Range excludes max, so min 1 and max 4 give 1 to 3 products.
       int numOfOrders = ReturnOrderTotal(orderMax, orderMin);
+      myDeck = new VoDeck<string>(1);
       myDeck.removeDraws = true;
       tempList.Clear();
 

@@ -124,6 +124,8 @@ namespace DroneDepot.Tests
                 back = drone.visuals.activeSelf && (pad.drone == drone || drone.GetObjects().Any(next => next != package));
             }
             Assert.True(back);
+            // Later orders are drawn from the stock left, never from the delivered unit.
+            Assert.DoesNotContain("shouldn't happen", p.Run("wait 10"));
         }
 
         [Fact]
