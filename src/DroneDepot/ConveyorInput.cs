@@ -6,7 +6,7 @@ namespace DroneDepot
     /// <summary>
     /// Belt end that workers drop goods into; it registers itself as the input of its supervisor.
     /// </summary>
-    public class ConveyorInput : ConveyorTerminus, ITransportTaskInput
+    public class ConveyorInput : ConveyorTerminus, ITransportTaskInput, IConnectionNodeController
     {
         public override void Spawn(IDepotSpawnEntity prefab, Cell cell, Vector3Int direction)
         {
@@ -29,5 +29,9 @@ namespace DroneDepot
             transportTarget.slot = slot;
             return transportTarget;
         }
+
+        public ConnectionNode GetNode() => node;
+
+        public TransportTarget GetTransportTarget(DepotConnection connection, Worker worker, TaskData taskData) => GetInputTarget(connection.input.supervisor.transportTask, taskData);
     }
 }

@@ -6,7 +6,7 @@ namespace DroneDepot
     /// <summary>
     /// Belt end that asks for a transport worker whenever an item arrives.
     /// </summary>
-    public class ConveyorOutput : ConveyorTerminus, ITransportTaskOutput
+    public class ConveyorOutput : ConveyorTerminus, ITransportTaskOutput, IConnectionNodeController
     {
         private DepotConnection pendingConnection;
 
@@ -46,6 +46,10 @@ namespace DroneDepot
             transportTarget.slot = slot;
             return transportTarget;
         }
+
+        public ConnectionNode GetNode() => node;
+
+        public TransportTarget GetTransportTarget(DepotConnection connection, Worker worker, TaskData taskData) => GetOutputTarget(connection.input.supervisor.transportTask, taskData);
 
         private void OnObjectAdded(DepotObject depotObject)
         {

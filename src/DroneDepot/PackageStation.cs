@@ -10,7 +10,7 @@ namespace DroneDepot {
 	/// Packs the products of one reserved order into a package, one product at a time, and sets
 	/// aside anything else to the left.
 	/// </summary>
-	public class PackageStation : Structure, IDepotObjectContainer, ITransportTaskInput {
+	public class PackageStation : Structure, IDepotObjectContainer, ITransportTaskInput, IConnectionNodeController {
 		public WorkerSupervisor supervisor;
 		public WorkerSlot workerSlotPackaging;
 		public WorkerSlot workerSlotTransport;
@@ -89,6 +89,10 @@ namespace DroneDepot {
 				slot = workerSlotTransport
 			};
 		}
+
+		public ConnectionNode GetNode() => node;
+
+		public TransportTarget GetTransportTarget(DepotConnection connection, Worker worker, TaskData taskData) => GetInputTarget(connection.input.supervisor.transportTask, taskData);
 		
 		public void Update() {
 			if (!isSpawned)

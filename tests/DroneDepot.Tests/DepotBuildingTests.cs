@@ -181,6 +181,20 @@ namespace DroneDepot.Tests
         }
 
         [Fact]
+        public void DeletingAConnectedStructureTakesItsConnectionsAway()
+        {
+            var p = Play.Depot();
+            p.Run("click Canvas/LayersMenu/LogisticsToggle", "drag Canvas/Logistics/Nodes/OutputNode[0] Canvas/Logistics/Nodes/InputNode[0]",
+                "click Canvas/LayersMenu/LogisticsToggle");
+            Assert.Single(Play.Find<DepotController>("Depot").state.connections);
+            p.Run("pointer 2 1", "tap right");
+            Assert.Empty(Play.Find<DepotController>("Depot").state.connections);
+            string shown = p.Run("click Canvas/LayersMenu/LogisticsToggle", "wait 0.1", "tree Canvas/Logistics/Connections");
+            Assert.DoesNotContain("Exception", shown);
+            Assert.Contains("UILinesRenderer(0 verts)", shown);
+        }
+
+        [Fact]
         public void DeletingTheDronePadTakesItsDroneAway()
         {
             var p = Play.Depot();
