@@ -106,7 +106,8 @@ namespace DroneDepot
             float flyTime = 2f;
             // The order's distance is used directly as seconds spent away; this needs at least one
             // product ID and an order for it.
-            float awayTime = OrderPool.I.GetOrderForProduct(depotObject.productIDs.First()).distance;
+            OrderState order = OrderPool.I.GetOrderForProduct(depotObject.productIDs.First());
+            float awayTime = order.distance;
             
             float t = 0f;
             while (t < flyTime)
@@ -136,7 +137,7 @@ namespace DroneDepot
             delivery.Unspawn();
             Destroy(delivery.gameObject);
             CompanyController.I.state.money.Gain(pay);
-            OrderPool.I.orderMenuController.onOrderFulfilled?.Invoke(OrderPool.I.GetOrderForProduct(((Package)delivery).productIDs.First()));
+            OrderPool.I.orderMenuController.onOrderFulfilled?.Invoke(order);
             if (pad != null)
             {
                 CompanyController.I.depot.view.ShowStamp(string.Format("+{0}D", pay), pad.GetCell().coords);
