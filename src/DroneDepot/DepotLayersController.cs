@@ -42,11 +42,6 @@ namespace DroneDepot
             SetLayer(DepotLayer.Build);
         }
 
-        public void ShowLogisticsLayer()
-        {
-            SetLayer(DepotLayer.Logistics);
-        }
-
         void OnToggleLogistics(bool isOn)
         {
             SetLayer(isOn ? DepotLayer.Logistics : DepotLayer.Build);

@@ -5,7 +5,9 @@
 // DronePad (6,3). Slots: ConveyorInput (1,1), ScanningStation (1,2). Nodes: InputNode[0] ConveyorInput,
 // InputNode[1] PackageStation, OutputNode[0] IncomingZone, OutputNode[1] ConveyorOutput, HybridNode the zone.
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
+using System.Text.RegularExpressions;
 using UnityEngine;
 using Xunit;
 
@@ -66,12 +68,16 @@ namespace DroneDepot.Tests
                 orders = Orders(p);
             }
 
-            // Orders come from scanned stock, at the full rating of 5 at first, and lose rating with time.
-            Assert.Matches(@"^Order#: 0 \| Items: (Blazer VX3000 Laptop|Gaming Mouse) [0-9a-f]{32}, +# of items: 1 Time: 0 Rating: 5$", orders[0]);
-            string id = orders[0].Split(' ').First(word => word.Length == 33).TrimEnd(',');
+            // Orders come from scanned stock, at the full rating of 5 when they appear, and lose a point each ten
+            // game seconds. The list shows an order's time as of its last redraw: a later order may have redrawn
+            // it within the last wait, so it has waited at most that wait and the screen's frame.
+            var order = Regex.Match(orders[0], @"^Order#: 0 \| Items: (Blazer VX3000 Laptop|Gaming Mouse) ([0-9a-f]{32}), +# of items: 1 Time: ([0-9.]+) Rating: 5$");
+            Assert.True(order.Success, orders[0]);
+            Assert.InRange(float.Parse(order.Groups[3].Value, CultureInfo.InvariantCulture), 0f, 1.2f);
+            string id = order.Groups[2].Value;
             Assert.True(ProductPool.I.GetScanned(id));
-            p.Run("wait 2");
-            Assert.Matches(@"Rating: [0-3]$", Orders(p).Single(row => row.Contains(id)));
+            p.Run("wait 2.5");
+            Assert.EndsWith("Rating: 3", Orders(p).Single(row => row.Contains(id)));
 
             // The products went through the scanner to the shelf, which alone holds them.
             var shelved = Play.Find<Shelving>("Shelving(Clone)").GetObjects().Cast<Product>().ToList();
