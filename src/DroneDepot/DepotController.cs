@@ -46,6 +46,8 @@ namespace DroneDepot
         private string buildList = "";
         private string workerList = "";
         private string connectionList = "";
+        // One placement record a worker, so moving a worker to another slot replaces its record.
+        private Dictionary<Worker, string> workerRecords = new Dictionary<Worker, string>();
         public List<DepotZoneController> zones { get; private set; }
 
         private AudioManager audioManager;
@@ -187,6 +189,9 @@ namespace DroneDepot
                     // Only floor 0 is addressed, matching LogBuildStructure which stores x and z
                     // only.
                     pendingStructure.cell = gridView.grid.GetCell(new Vector3Int(int.Parse(posCoordX), 0, int.Parse(posCoordZ)));
+                    // A record whose place is taken is skipped, as a player's build there would be
+                    // refused, so loading onto a depot that has it already builds no second copy.
+                    if (!gridView.grid.CanBuild(pendingStructure) || pendingStructure.cell.depotObject != null) continue;
                     // Logging loaded builds means the next save includes them.
                     LogBuildStructure(pendingStructure);
                     // Built at full cost, so loading a layout charges the player again.
@@ -327,6 +332,8 @@ namespace DroneDepot
                 state.RemoveConnectionNode(structureNode);
             }
             
+            // Taken out of the build record, so a save no longer lists it.
+            buildList = buildList?.Replace(StructureRecord(structure, structure.rotation), "");
             view.ShowWarningStamp(string.Format("+{0}D", structure.cost), cell.coords);
             // Deleting refunds the full cost.
             company.state.money.Gain(structure.cost);
@@ -336,7 +343,10 @@ namespace DroneDepot
         private void OnRotateCell(Cell cell)
         {
             if (cell.structure == null) return;
+            int rotation = cell.structure.rotation;
             cell.structure.RotateClockwise();
+            // The build record takes the new rotation, so a save loads the structure as it stands.
+            buildList = buildList?.Replace(StructureRecord(cell.structure, rotation), StructureRecord(cell.structure, cell.structure.rotation));
         }
         #endregion
 
@@ -386,7 +396,7 @@ namespace DroneDepot
                         {
                             // Logged before assigning, so the save records only placements onto
                             // assignable worker slots.
-                            LogAssignWorker(lastValidCell);
+                            LogAssignWorker(grabEntity as Worker, lastValidCell);
                             slot.supervisor.AssignWorker(grabEntity as Worker, slot);
                         }
                     }
@@ -419,9 +429,18 @@ namespace DroneDepot
         {
             buildList += (pendingStructure.prefab).name + "\n" + pendingStructure.cell.coords.x + "\n" + pendingStructure.cell.coords.z + "\n" + pendingStructure.rotation + "\n";
         }
-        public void LogAssignWorker(Cell cell)
+        public void LogAssignWorker(Worker worker, Cell cell)
         {
-            workerList += cell.coords.x + "\n" + cell.coords.z + "\n";
+            workerRecords[worker] = cell.coords.x + "\n" + cell.coords.z + "\n";
+            workerList = string.Concat(workerRecords.Values);
+        }
+
+        /// <summary>
+        /// A placed structure's record as LogBuildStructure writes it, with the given rotation.
+        /// </summary>
+        private string StructureRecord(Structure structure, int rotation)
+        {
+            return (structure.prefab as Structure).name + "\n" + structure.cell.coords.x + "\n" + structure.cell.coords.z + "\n" + rotation + "\n";
         }
 
         /// <summary>

@@ -292,5 +292,30 @@ namespace DroneDepot.Tests
             Assert.Contains("(4, 0, 5)", p.Run("tree Conveyor(Clone)"));
             Assert.NotNull(Play.Find<Worker>("Worker(Clone)[2]"));
         }
+
+        [Fact]
+        public void ASaveKeepsDeletionsTurnsAndMovesAndALoadBuildsNothingTwice()
+        {
+            var p = Play.Depot();
+            // A shelving turned where it stands, a conveyor built and deleted, a hire moved to another slot.
+            p.Run("click Canvas/ActionsMenu/BuildToggle", "click Canvas/BuildMenu/Categories/Storage", "click " + List + "StructureView[6]",
+                "pointer 3 4", "tap", "key Cancel", "key RotateStructureCW",
+                "click Canvas/BuildMenu/Categories/Conveyor", "click " + List + "StructureView[0]", "pointer 5 6", "tap", "key Cancel", "tap right",
+                "click Canvas/ActionsMenu/StaffToggle", "click Canvas/StaffMenu/Hires/Content/HireView/HireButton", "pointer 7 2", "tap", "wait 0.5",
+                "press", "wait 0.7", "pointer 1 2", "wait 0.3", "release", "wait 0.2", "key Save1");
+            string Saved(string name) => File.ReadAllText(Path.Combine(Application.streamingAssetsPath, "SaveData", name)).Replace("\r", "").TrimEnd('\n') + "\n";
+            Assert.Equal("Shelving\n3\n4\n1\n", Saved("layout1.txt"));
+            Assert.Equal("1\n2\n", Saved("workers1.txt"));
+
+            p.Run("click Canvas/ActionsMenu/BuildToggle", "pointer 3 4", "tap right", "pointer 4 8", "key Load1", "wait 0.2");
+            Assert.Equal(1, Play.Find<Shelving>("Shelving(Clone)[1]").rotation);
+            Assert.Equal("16,475D", p.Text(Money));
+            Assert.Equal("(Monthly Profits: ~0D | Monthy Expenses: -1000D)", p.Text("Canvas/StatusBar/Info"));
+
+            string again = p.Run("key Load1", "wait 0.2", "tree");
+            Assert.DoesNotContain("Exception", again);
+            Assert.DoesNotContain("Shelving(Clone)[2]", again);
+            Assert.Equal("16,475D", p.Text(Money));
+        }
     }
 }
