@@ -119,8 +119,10 @@ public class CompanyController : MonoBehaviour
 #endregion
 	void Awake() 
 	{
-		// Singleton: any later instance destroys its whole GameObject.
+		// Singleton: any later instance destroys its whole GameObject, and is disabled at once so
+		// that it never enables without a state.
 		if (I != null) {
+			enabled = false;
 			Destroy(this.gameObject);
 			return;
 		}

@@ -39,16 +39,26 @@ namespace DroneDepot
             }
         }
 
+        private void OnDestroy()
+        {
+            // The tick handler is released with the view, so a company that keeps ticking does
+            // not write to a destroyed bar.
+            if (CompanyController.I != null)
+            {
+                CompanyController.I.onTick -= OnTick;
+            }
+        }
+
         private void OnTick()
         {   
             TimeState timeState = CompanyController.I.state.GetTimeState();
             // The shown day is one more than the stored day, so a stored 0 shows as "1st".
             timeState.day++;
             // Years count down from yearsToBeat. With yearsToBeat 10 and year 3 this shows 7BR.
-            // Once the value is negative it shows AR.
+            // Once the value is negative it shows AR, without the sign: year 11 shows 1AR.
             timeState.year = CompanyController.I.yearsToBeat - timeState.year;
             string BRorAR = (timeState.year >= 0) ? "BR" : "AR";
-            timeField.text = $"{timeState.hour}:{timeState.minute.PrependZeroes(2)} {monthNames[timeState.month]} {AddOrdinal(timeState.day)}, {timeState.year}{BRorAR}";
+            timeField.text = $"{timeState.hour}:{timeState.minute.PrependZeroes(2)} {monthNames[timeState.month]} {AddOrdinal(timeState.day)}, {Mathf.Abs(timeState.year)}{BRorAR}";
 
             string marketShareString = Mathf.Round(CompanyController.I.state.marketShare * 100).ToString();
             marketField.text = $"{marketShareString}%";

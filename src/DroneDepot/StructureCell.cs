@@ -16,15 +16,15 @@ namespace DroneDepot {
 
         public Vector3Int forward {
             get {
-                // Casting to int truncates, so only axis-aligned directions yield a unit vector; a
-                // diagonal gives zero.
-                return new Vector3Int((int) transform.forward.x, 0, (int) transform.forward.z);
+                // Rounded, not truncated, so a turned structure whose forward reads 0.99999994
+                // still gives a unit step.
+                return new Vector3Int(Mathf.RoundToInt(transform.forward.x), 0, Mathf.RoundToInt(transform.forward.z));
             }
         }
 
         public Vector3Int right {
             get {
-                return new Vector3Int((int) transform.right.x, 0, (int) transform.right.z);
+                return new Vector3Int(Mathf.RoundToInt(transform.right.x), 0, Mathf.RoundToInt(transform.right.z));
             }
         }
 

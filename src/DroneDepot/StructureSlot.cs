@@ -34,9 +34,9 @@ namespace DroneDepot {
 
         public Vector3Int GetForward() {
             return new Vector3Int(
-                (int)transform.forward.x,
-                (int)transform.forward.y,
-                (int)transform.forward.z);
+                Mathf.RoundToInt(transform.forward.x),
+                Mathf.RoundToInt(transform.forward.y),
+                Mathf.RoundToInt(transform.forward.z));
         }
 
         public void Select() {
