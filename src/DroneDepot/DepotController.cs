@@ -191,7 +191,7 @@ namespace DroneDepot
                     pendingStructure.cell = gridView.grid.GetCell(new Vector3Int(int.Parse(posCoordX), 0, int.Parse(posCoordZ)));
                     // A record whose place is taken is skipped, as a player's build there would be
                     // refused, so loading onto a depot that has it already builds no second copy.
-                    if (!gridView.grid.CanBuild(pendingStructure) || pendingStructure.cell.depotObject != null) continue;
+                    if (!gridView.grid.CanBuild(pendingStructure)) continue;
                     // Logging loaded builds means the next save includes them.
                     LogBuildStructure(pendingStructure);
                     // Built at full cost, so loading a layout charges the player again.
