@@ -32,4 +32,10 @@ public class ScrollTexture : MonoBehaviour
         }
 
     }
+
+    // The material instance made in Start is this object's own, so it goes with it.
+    void OnDestroy()
+    {
+        Destroy(scrollableMaterial);
+    }
 }

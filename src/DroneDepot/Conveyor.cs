@@ -184,7 +184,7 @@ namespace DroneDepot
 		public virtual bool CanAddObject(DepotObject depotObject, Vector3Int addDirection)
 		{
 			if (!depotObject.isConveyable) return false;
-			float size = depotObject.conveyable.size;
+			float size = depotObject.conveyable.size / availableLength;
 			
 			// -forward is the direction an item travels when this belt feeds forward into another
 			// belt, so it points at the next belt; adding from that way is refused.
@@ -277,7 +277,7 @@ namespace DroneDepot
 			foreach (DepotObject depotObject in this.depotObjects)
 			{
 				float position = depotObject.conveyable.atPosition;
-				float size = depotObject.conveyable.size;
+				float size = depotObject.conveyable.size / availableLength;
 				
 				float objectMin = position - (size * 0.5f);
 				float objectMax = position + (size * 0.5f);

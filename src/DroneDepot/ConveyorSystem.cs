@@ -129,9 +129,9 @@ namespace DroneDepot
                 {
                     speed = 0f;
                 }
-                // Divides by the lowest standard speed of any motor and then caps at it. With
-                // power 10, 5 items and a lowest speed of 2: 10/5 = 2, then 2/2 = 1.
-                this.speed = speed/ maxAllowedSpeed;
+                // The power per item is the belt speed, capped at the lowest standard speed of any
+                // motor. With power 10, 5 items and a lowest speed of 3: 10/5 = 2.
+                this.speed = speed;
                 if (this.speed < 0f)
                 {
                     this.speed = 0f;

@@ -158,9 +158,8 @@ namespace DroneDepot
 
         public Shelving GetShelfWithProduct(string productId)
         {
-            // SingleOrDefault throws if two shelves hold the same product, and returns null when
-            // none does.
-            return GetShelves().SingleOrDefault(s => s.HasProduct(productId));
+            // The first shelf that holds the product, or null when none does.
+            return GetShelves().FirstOrDefault(s => s.HasProduct(productId));
         }
     }
 }

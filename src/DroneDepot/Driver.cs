@@ -34,25 +34,25 @@ namespace DroneDepot
 
             if (system.speed >= standardSpeed)
             {
-                // Renderer.materials returns a copy, so the array is edited and assigned back for
-                // the change to take effect.
-                var mats = stressLight.materials;
+                // Renderer.sharedMaterials returns a copy of the array, so it is edited and assigned
+                // back for the change to take effect; the shared materials make no instances.
+                var mats = stressLight.sharedMaterials;
                 // Slot 1 of the light's material array holds the indicator; materials[0..2] mean
                 // full speed, slowed, and stopped.
                 mats.SetValue(materials[0], 1);
-                stressLight.materials = mats;
+                stressLight.sharedMaterials = mats;
             }
             else if (system.speed > 0)
             {
-                var mats = stressLight.materials;
+                var mats = stressLight.sharedMaterials;
                 mats.SetValue(materials[1], 1);
-                stressLight.materials = mats;
+                stressLight.sharedMaterials = mats;
             }
             else
             {
-                var mats = stressLight.materials;
+                var mats = stressLight.sharedMaterials;
                 mats.SetValue(materials[2], 1);
-                stressLight.materials = mats;
+                stressLight.sharedMaterials = mats;
             }
         }
     }

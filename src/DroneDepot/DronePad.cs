@@ -80,6 +80,8 @@ namespace DroneDepot
             else if (depotObject == drone.depotObject)
             {
                 drone.RemoveObject(depotObject);
+                depotObject.containers.Remove(this);
+                onObjectRemoved?.Invoke(depotObject);
             }
             else
             {

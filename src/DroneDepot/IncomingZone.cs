@@ -29,9 +29,9 @@ namespace DroneDepot
 
         public bool isEmpty => depotObjects.Count == 0;
         /// <summary>
-        /// At most 5 objects in the stack, and nothing goes on top of an object that can't stack.
+        /// At most maxObjects objects in the stack, and nothing goes on top of an object that can't stack.
         /// </summary>
-        public bool isFull => depotObjects.Count >= 5 || (topObject != null && !topObject.canStack);
+        public bool isFull => depotObjects.Count >= maxObjects || (topObject != null && !topObject.canStack);
         public DepotObject topObject
         {
             get

@@ -153,9 +153,9 @@ namespace DroneDepot {
 						await CompanyController.I.WaitUntilTick();
 						await CompanyController.I.WaitUntilTick();
 						packagePrefab.SetupProperties();
-						// Waits until the cell in front could accept a package, so the finished
-						// package is never placed onto a blocked cell.
-						await WaitForOpening(packagePrefab, nextCell);
+						// Waits until the cell in front could accept a package; the finished
+						// package waits for it again before it is placed.
+						await WaitForOpening(packagePrefab, nextCell, forward);
 
 						Package package = Instantiate<Package>(packagePrefab);
 						package.gameObject.SetActive(false);
@@ -196,6 +196,7 @@ namespace DroneDepot {
 					// next order.
 					if (activePackage != null && OrderPool.I.GetOrderForProduct(activePackage.productIDs.First()).productInfo.Length == activePackage.productIDs.Count) {
 						
+						await WaitForOpening(packagePrefab, nextCell, forward);
 						activePackage.gameObject.SetActive(true);
 						activePackage.Spawn(packagePrefab, nextCell, forward);
 						activePackage = null;
@@ -214,17 +215,17 @@ namespace DroneDepot {
 		async Task TrashObject(DepotObject depotObject) {
 			// Set-aside items go to the cell on the station's left, entered moving against right.
 			var leftCell = cell.grid.GetCell(cell.coords - right);
-			await WaitForOpening(depotObject, leftCell);
+			await WaitForOpening(depotObject, leftCell, -right);
 			RemoveObject(depotObject);
 			leftCell.GetTopContainer().AddObject(depotObject, -right);
 		}
-		async Task WaitForOpening(DepotObject depotObject, Cell onCell) {
+		async Task WaitForOpening(DepotObject depotObject, Cell onCell, Vector3Int addDirection) {
 			// Polls once per tick; it ends without the cell opening if the station is disabled,
 			// and keeps looping with a warning when the cell is null.
 			while (isActiveAndEnabled) {
 				await CompanyController.I.WaitUntilTick();
 				if (onCell!=null) {
-					if (onCell.GetTopContainer().CanAddObject(depotObject, forward))
+					if (onCell.GetTopContainer().CanAddObject(depotObject, addDirection))
 						return;
 				} else {
 					Debug.LogWarning("Package station permanently stuck!");

@@ -80,7 +80,7 @@ namespace DroneDepot {
 						await CompanyController.I.WaitUntilTick();
 						await CompanyController.I.WaitUntilTick();
 						packagePrefab.SetupProperties();
-						await WaitForOpening(packagePrefab, nextCell);
+						await WaitForOpening(packagePrefab, nextCell, forward);
 
 						Package package = Instantiate<Package>(packagePrefab);
 						package.gameObject.SetActive(false);
@@ -106,6 +106,7 @@ namespace DroneDepot {
 					// Completion check runs after every product; e.g. an order of 2 releases the
 					// package on its second product.
 					if (OrderPool.I.GetOrderForProduct(activePackage.productIDs.First()).productInfo.Length == activePackage.productIDs.Count) {
+						await WaitForOpening(packagePrefab, nextCell, forward);
 						activePackage.gameObject.SetActive(true);
 						activePackage.Spawn(packagePrefab, nextCell, forward);
 						activePackage = null;
@@ -121,15 +122,15 @@ namespace DroneDepot {
 		}
 		async Task TrashObject(DepotObject depotObject) {
 			var leftCell = cell.grid.GetCell(cell.coords - right);
-			await WaitForOpening(depotObject, leftCell);
+			await WaitForOpening(depotObject, leftCell, -right);
 			RemoveObject(depotObject);
 			leftCell.GetTopContainer().AddObject(depotObject, -right);
 		}
-		async Task WaitForOpening(DepotObject depotObject, Cell onCell) {
+		async Task WaitForOpening(DepotObject depotObject, Cell onCell, Vector3Int addDirection) {
 			while (isActiveAndEnabled) {
 				await CompanyController.I.WaitUntilTick();
 				if (onCell!=null) {
-					if (onCell.GetTopContainer().CanAddObject(depotObject, forward))
+					if (onCell.GetTopContainer().CanAddObject(depotObject, addDirection))
 						return;
 				} else {
 					Debug.LogWarning("Package station permanently stuck!");

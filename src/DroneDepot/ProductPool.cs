@@ -103,7 +103,7 @@ namespace DroneDepot{
             
             for (int i = 0; i < allProductData.GetLength(0); i++){
                 if (allProductData[i].depotAmount > 0){
-                    for (int j = 1; j < allProductData[i].depotAmount; j++){
+                    for (int j = 0; j < allProductData[i].depotAmount; j++){
                         AddProductToGeneratedList(i);
                         Debug.Log("Generated product list count: " + generatedProducts.Count);
                     }
@@ -200,6 +200,7 @@ namespace DroneDepot{
         }
 
         public void SetScannedTrue(string id){
+            if (GetScanned(id)) return;
             int productIndex = GetGeneratedProductIndex(id);
             if (generatedProducts[productIndex] != null){
                 generatedProducts[productIndex].isScanned = true;

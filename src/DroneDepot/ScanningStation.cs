@@ -85,7 +85,7 @@ namespace DroneDepot {
 					// while the item is still held here.
 					ProductPool.I.SetScannedTrue(product.state.id);
 					Cell nextCell = cell.grid.GetCell(cell.coords+forward);
-					await WaitForOpening(depotObject, nextCell);
+					await WaitForOpening(depotObject, nextCell, forward);
 					RemoveObject(depotObject);
 					nextCell.GetTopContainer().AddObject(depotObject, forward);
 				} else {
@@ -99,15 +99,15 @@ namespace DroneDepot {
 		}
 		async Task TrashObject(DepotObject depotObject) {
 			var leftCell = cell.grid.GetCell(cell.coords - right);
-			await WaitForOpening(depotObject, leftCell);
+			await WaitForOpening(depotObject, leftCell, -right);
 			RemoveObject(depotObject);
 			leftCell.GetTopContainer().AddObject(depotObject, -right);
 		}
-		async Task WaitForOpening(DepotObject depotObject, Cell onCell) {
+		async Task WaitForOpening(DepotObject depotObject, Cell onCell, Vector3Int addDirection) {
 			while (isActiveAndEnabled) {
 				await CompanyController.I.WaitUntilTick();
 				if (onCell!=null) {
-					if (onCell.GetTopContainer().CanAddObject(depotObject, forward))
+					if (onCell.GetTopContainer().CanAddObject(depotObject, addDirection))
 						return;
 				} else {
 					Debug.LogWarning("Package station permanently stuck!");

@@ -150,7 +150,9 @@ namespace DroneDepot.Tests
             var belt = Play.Find<Conveyor>("Conveyor(Clone)[2]");
             p.Run("wait 0.1");
             Assert.Equal(1f, belt.system.speed);
-            Assert.StartsWith("LightGreen", driver.stressLight.materials[1].name);
+            // The light shows the driver's own materials, and makes no copies of them frame after frame.
+            Assert.Same(driver.materials[0], driver.stressLight.sharedMaterials[1]);
+            Assert.Equal("DriverLight", driver.stressLight.sharedMaterials[0].name);
 
             // The source's first crate rides the belt and the pusher at (9,3) pushes it off onto the floor
             // at (7,3); the next ones ride on to the sink, which takes them away.
@@ -186,6 +188,31 @@ namespace DroneDepot.Tests
             Assert.Empty(worker.watchingTasks);
         }
 
+        // A source feeds a belt turning left, with no driver yet: its first crate waits at the belt's start and
+        // the next in the source. Once a driver at (8,2) runs the belt, the next crate comes on only when the
+        // first has made room for it (crates are 0.4 long; the turn's chords are a little shorter than its arcs).
+        [Fact]
+        public void ACurvedBeltTakesTheNextCrateOnlyWhenTheOneAheadHasMadeRoom()
+        {
+            var p = Play.Depot();
+            p.Run("click Canvas/ActionsMenu/BuildToggle", "click Canvas/BuildMenu/Categories/Technology",
+                $"click {List}StructureView[5]", "pointer 8 0", "tap", "click Canvas/BuildMenu/Categories/Conveyor",
+                $"click {List}StructureView[1]", "pointer 8 1", "tap", "wait 3.5", $"click {List}StructureView[5]", "pointer 8 2", "tap");
+            var belt = Play.Find<Conveyor>("ConveyorLeft(Clone)");
+            int both = 0;
+            for (int i = 0; i < 30; i++)
+            {
+                p.Run("wait 0");
+                var crates = belt.GetObjects();
+                if (crates.Length == 2)
+                {
+                    both++;
+                    Assert.InRange((crates[0].transform.position - crates[1].transform.position).magnitude, 0.38f, 1f);
+                }
+            }
+            Assert.True(both > 5);
+        }
+
         // What the goods flow refuses: a product nobody ordered, dropped on the package station, is set aside
         // to the station's left, unpacked; dropped on the drone pad, the drone won't take it and it lands beside.
         [Fact]
@@ -215,6 +242,22 @@ namespace DroneDepot.Tests
             Assert.Same(drone, Play.Find<DronePad>("DronePad(Clone)").drone);
             Assert.IsType<Cell>(Assert.Single(other.containers));
             Assert.Equal(1, Mathf.Abs(other.cell.coords.x - 6) + Mathf.Abs(other.cell.coords.z - 3));
+        }
+
+        // With a belt on the station's left holding a product in its middle, where one set aside from the
+        // side would land, the station keeps the unordered product rather than put it onto the other.
+        [Fact]
+        public void ThePackageStationSetsAsideOntoABeltOnlyWhereTheBeltHasRoom()
+        {
+            var p = Play.Depot();
+            p.Run("click Canvas/PanelButtons/SuppliersButton", "click Canvas/Suppliers/Panel/Scroll/Content/SupplierButton(Clone)[6]",
+                "click Canvas/ActionsMenu/BuildToggle", $"click {List}StructureView[0]", "pointer 5 2", "tap",
+                "click Canvas/ActionsMenu/StaffToggle", Hire, "pointer 7 2", "tap", "click Canvas/ActionsMenu/StaffToggle",
+                "click Canvas/TimeMenu/x10", "wait 0.6", "click Canvas/TimeMenu/Normal",
+                "pointer 2 6", "press", "wait 0.7", "pointer 5 2", "wait 0.3", "release", "wait 0.1",
+                "pointer 2 6", "press", "wait 0.7", "pointer 6 2", "wait 0.3", "release", "wait 5");
+            Assert.Single(Play.Find<Conveyor>("Conveyor(Clone)").GetObjects());
+            Assert.IsType<Product>(Assert.Single(Play.Find<PackageStation>("PackageStation(Clone)").GetObjects()));
         }
     }
 }

@@ -1,5 +1,5 @@
 // Stand-in for UnityEngine's Renderer (Unity engine): keeps its enabled flag and materials; reading
-// material/materials gives this renderer its own copies, as in Unity. Draws nothing.
+// material/materials gives this renderer its own copies, as in Unity, sharedMaterial(s) does not. Draws nothing.
 using System;
 using System.Collections.Generic;
 
@@ -35,6 +35,12 @@ namespace UnityEngine
         {
             get => m_Materials.Length > 0 ? Instance(0) : null;
             set => sharedMaterial = value;
+        }
+
+        public Material[] sharedMaterials
+        {
+            get => (Material[])m_Materials.Clone();
+            set => m_Materials = (Material[])value.Clone();
         }
 
         public Material[] materials
