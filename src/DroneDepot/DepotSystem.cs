@@ -232,9 +232,8 @@ namespace DroneDepot
                 case SquareType.Dps:
                 case SquareType.BlimpDps:
                 case SquareType.Research:
-                    // Destroying any generator type refunds dpsGeneratorPrice, whatever price was
-                    // paid to build it.
-                    companyComponent.money += gameplayVariables.dpsGeneratorPrice;
+                    // Destroying a generator refunds the price of its type.
+                    companyComponent.money += elem.type == SquareType.BlimpDps ? gameplayVariables.blimpBpsGeneratorPrice : elem.type == SquareType.Research ? gameplayVariables.researchGeneratorPrice : gameplayVariables.dpsGeneratorPrice;
                     elem.type = SquareType.Empty;
                     elem.level = 0;
                     break;
@@ -537,9 +536,9 @@ namespace DroneDepot
 
                 ComponentIndex<RouteElement> route_list_idx = routeListPool.GetIndices().Read(home_entity);
 
-                // Only the ownership of the two depots is compared, not the caller's ownership.
-                // When the route already exists, another blimp is added to it.
-                if (home_depot.owner == dest_depot.owner)
+                // Both depots must be the player's. When the route already exists, another blimp
+                // is added to it.
+                if (home_depot.owner == this.player && dest_depot.owner == this.player)
                 {
                     player.money -= gameplayVariables.blimpPrice;
 
@@ -725,7 +724,7 @@ namespace DroneDepot
             header = new CityHeaderData()
             {
                 money = (int)company.money,
-                isResearching = true,
+                isResearching = company.researching < ushort.MaxValue,
                 profitPerSec = dps - upkeep,
                 dronesPerSec = dps,
                 researchPerSec = rps,
@@ -1104,10 +1103,9 @@ namespace DroneDepot
             foreach (ComponentIndex<DepotComponent> depot_index in depotPool)
             {
                 DepotComponent depot = depots.Read(depot_index);
-                // The player's company is read on every depot and written to the depot's owner
-                // below. Research, upkeep and money therefore only ever use the player's company
-                // data.
-                CompanyComponent companyComponent = company.Read(playerIndex);
+                // The depot's owner's company is read and written back below; a depot without one
+                // reads the player's, for its figures only.
+                CompanyComponent companyComponent = company.Read(companyPool.GetIndices().HasComponent(depot.owner) ? companyPool.GetIndices().Read(depot.owner) : playerIndex);
 
                 Entity entity = depotPool.GetEntities().Read(depot_index);
 
@@ -1211,8 +1209,11 @@ namespace DroneDepot
                     // blimp. Fractions carry over to the next tick.
                     while (depot.blimpSpawns > 1) {
                         // Routes are tried round-robin starting after the last one served. A full
-                        // lap that finds no loading blimp ends the loop.
+                        // lap that finds no loading blimp ends the loop. The last one served is
+                        // wrapped first, since routes may have been removed since.
+                        depot.loadingRoute %= (ushort)routelists.GetListLength(routeListIndex);
                         int first_attempt = depot.loadingRoute;
+                        bool loaded = false;
                         do {
                             depot.loadingRoute++;
                             // loadingRoute wraps by the current route count, so removing routes
@@ -1233,6 +1234,7 @@ namespace DroneDepot
                                 // Loading also draws from availableDeliveries without a check, so
                                 // the stock can go negative here.
                                 depot.blimpSpawns -= 1;
+                                loaded = true;
                                 lb.loadedDeliveries += 1;
                                 depot.availableDeliveries -= 1;
 
@@ -1302,10 +1304,9 @@ namespace DroneDepot
                                 }
                             }
                         } while (depot.loadingRoute != first_attempt);
-                        // The do/while exits with loadingRoute equal to first_attempt both after a
-                        // full lap with no loading blimp and when the route that took the load is
-                        // the starting route. In either case leftover spawns are discarded.
-                        if (depot.loadingRoute == first_attempt) {
+                        // A full lap with no loading blimp discards the leftover spawns; after a
+                        // load the next spawn is tried.
+                        if (!loaded) {
                             depot.blimpSpawns = 0;
                             break;
                         }
@@ -1325,8 +1326,10 @@ namespace DroneDepot
 
                     float dist;
 
-                    // Random road nodes are drawn until one falls within drone range of the depot.
-                    // If no node is in range, this loop never ends.
+                    // Random road nodes are drawn until one falls within drone range of the depot,
+                    // at most sixteen draws a road. With none in range the drone is sent to the
+                    // depot's own node, where it is removed on arrival without a delivery.
+                    int draws = 16 * roadPool.GetComponents().Length;
                     do { 
                         ComponentIndex<RoadComponent> roadIndex = new ComponentIndex<RoadComponent>(random.NextInt(roadPool.GetComponents().Length));
 
@@ -1335,7 +1338,9 @@ namespace DroneDepot
                         ComponentIndex<PositionComponent> targevec = positionIndex.Read(target);
 
                         dist = math.distance(positionComponent.position, positions.Read(targevec).position);
-                    }while(dist > gameplayVariables.baseDroneRange + companyComponent.droneRangeLevel * gameplayVariables.droneRangePerLevel);
+                    }while(dist > gameplayVariables.baseDroneRange + companyComponent.droneRangeLevel * gameplayVariables.droneRangePerLevel && --draws > 0);
+                    if (draws == 0)
+                        target = entity;
 
                     DroneComponent droneComponent = new DroneComponent()
                     {

@@ -188,7 +188,7 @@ namespace DroneDepot
             companyPool.CreateComponent(company, player);
 
             // This is a citygen json obj with lots of lists of stuff.
-            var city = ((CityGen.SerializedCity)Vodeo.SerializableState.FromJson<CityGen.SerializedCity>(new StreamReader(Application.streamingAssetsPath + "/SavedCities/" + "VOMPVKC" +  ".citygen").ReadToEnd()));
+            var city = ((CityGen.SerializedCity)Vodeo.SerializableState.FromJson<CityGen.SerializedCity>(File.ReadAllText(Application.streamingAssetsPath + "/SavedCities/" + "VOMPVKC" +  ".citygen")));
             // A little dict that maps the OG citygen entity IDs to the DroneDepot ECS Entity struct, which is the unique part.
             NativeHashMap<uint, Entity> entitiesNode = new NativeHashMap<uint, Entity>(maxEntities, Allocator.Temp);
             NativeHashMap<uint, Entity> entitiesRoad = new NativeHashMap<uint, Entity>(maxEntities, Allocator.Temp);

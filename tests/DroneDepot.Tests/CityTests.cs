@@ -176,9 +176,10 @@ namespace DroneDepot.Tests
             Assert.Contains("Already at max level allowed by technologgy", p.Run("click Canvas/DepotMenu/Squares/Square[0]"));
             Assert.Equal(before, Money, 1.0);
 
-            // Two research squares research the first DPS level (10) in 5 s.
+            // Two research squares research the first DPS level (10) in 5 s; the square is upgraded while
+            // the menu opens, and shows it at once.
             p.Run("click Canvas/HUD/ResearchButton", "click Canvas/ResearchMenu/Fields/Field[0]", "wait 5.5",
-                "click Canvas/DepotIcons/DepotIcon[7]", "wait 0.3");
+                "click Canvas/DepotIcons/DepotIcon[7]");
             before = Money;
             p.Run("click Canvas/DepotMenu/Squares/Square[0]");
             Assert.Equal("4.0", p.Text("Canvas/DepotMenu/Squares/Square[0]/Label"));
@@ -221,11 +222,13 @@ namespace DroneDepot.Tests
             Assert.Equal("Depot #4", p.Text("Canvas/DepotMenu/Routes/Route/Destination"));
             Assert.StartsWith("Total Blimps:\t\t<b>1</b>", p.Text("Canvas/DepotMenu/Routes/Route/Details"));
 
-            // A second blimp, then one removed (refunded): the one left still loads and flies.
+            // A second blimp, then one removed (refunded), while the menu opens: it shows each at once. The
+            // one left still loads and flies.
             before = Money;
-            p.Run("click Canvas/DepotMenu/Routes/Route/AddBlimp");
+            p.Run("click Canvas/DepotMenu/Close", "wait 0.3", "click Canvas/DepotIcons/DepotIcon[7]", "click Canvas/DepotMenu/Routes/Route/AddBlimp");
             Assert.StartsWith("Total Blimps:\t\t<b>2</b>", p.Text("Canvas/DepotMenu/Routes/Route/Details"));
             p.Run("click Canvas/DepotMenu/Routes/Route/RemoveBlimp");
+            Assert.StartsWith("Total Blimps:\t\t<b>1</b>", p.Text("Canvas/DepotMenu/Routes/Route/Details"));
             Assert.Equal(before, Money, 1.0);
             p.Run("wait 1");
             Assert.Matches(@"^Total Blimps:\t\t<b>1</b> \| Docked Blimps:\t\t<b>1</b> \| Loading Blimp:\t\t<b>[1-4] / 5</b>$",
@@ -245,6 +248,23 @@ namespace DroneDepot.Tests
             p.Run("click Canvas/DepotMenu/Routes/Route/RemoveBlimp");
             Assert.Empty(Depots[7].routes);
             Assert.Null(p.Text("Canvas/DepotMenu/Routes/Route/Destination"));
+        }
+
+        [Fact]
+        public void ARouteRemovedAfterItWasServedLeavesTheOtherRouteLoading()
+        {
+            var p = Play.City();
+            // Depot #7's blimps fly to Depot #5 (400 away) and Depot #2 (200 away). At 16 s the route to
+            // #2 was served last and #5's blimp is out until about 21 s; the route to #2 is removed.
+            p.Run("click Canvas/DepotIcons/DepotIcon[5]", "click Canvas/PurchaseMenu/Buy",
+                "click Canvas/DepotIcons/DepotIcon[2]", "click Canvas/PurchaseMenu/Buy",
+                "click Canvas/DepotIcons/DepotIcon[7]", "click Canvas/DepotMenu/AddRoute", "click Canvas/DepotIcons/DepotIcon[5]",
+                "click Canvas/DepotIcons/DepotIcon[7]", "click Canvas/DepotMenu/AddRoute", "click Canvas/DepotIcons/DepotIcon[2]",
+                "click Canvas/DepotIcons/DepotIcon[7]", "click Canvas/DepotMenu/BuildBlimpDps", "wait 16",
+                "click Canvas/DepotMenu/Routes/Route[1]/RemoveBlimp", "wait 6");
+            Assert.Equal("Depot #5", p.Text("Canvas/DepotMenu/Routes/Route[0]/Destination"));
+            Assert.Matches(@"Loading Blimp:\t\t<b>[1-4] / 5</b>$", p.Text("Canvas/DepotMenu/Routes/Route[0]/Details"));
+            Assert.Single(Depots[7].routes);
         }
 
         [Fact]

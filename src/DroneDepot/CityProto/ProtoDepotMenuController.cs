@@ -65,6 +65,7 @@ namespace DroneDepot.CityProto
         /// </summary>
         private void Refresh(uint depotId)
         {
+            cityController.RefreshData();
             cityController.SelectDepot(depotId);
         }
 
@@ -93,6 +94,7 @@ namespace DroneDepot.CityProto
         public void OnSquareUpgrade(uint squareId)
         {
             ecs.depotSystem.UpgradeSquare((int)squareId);
+            Refresh(view.depotId);
         }
         public void OnSquareDestroy(uint squareId)
         {
@@ -104,10 +106,12 @@ namespace DroneDepot.CityProto
         public void OnRouteAddBlimp(uint routeId)
         {
             ecs.depotSystem.AddBlimp((int)routeId);
+            Refresh(view.depotId);
         }
         public void OnRouteRemoveBlimp(uint routeId)
         {
             ecs.depotSystem.RemoveBlimp((int)routeId);
+            Refresh(view.depotId);
         }
     }
 }

@@ -47,7 +47,7 @@ namespace DroneDepot.ECS
 
         public override bool Equals(object o)
         {
-            if (o == null) 
+            if (!(o is ComponentIndex<T>)) 
                 return false;
             
             return this == (ComponentIndex<T>) o;

@@ -40,7 +40,7 @@ namespace DroneDepot.ECS
 
         public override bool Equals(object o)
         {
-            if (o == null) 
+            if (!(o is Entity)) 
                 return false;
             
             return this == (Entity) o;
@@ -105,7 +105,7 @@ namespace DroneDepot.ECS
 
         public bool HasEntity(Entity entity)
         {
-            if (entity.ID >= nextFree) {
+            if (entity.ID == 0 || entity.ID >= nextFree) {
                 return false;
             }
 
