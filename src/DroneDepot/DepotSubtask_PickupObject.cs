@@ -45,18 +45,16 @@ namespace DroneDepot
                         if (product.state.id == targetId)
                         {
                             // The snapshot may hold objects already taken by someone else; the
-                            // live contents are checked before removing.
+                            // live contents are checked before removing, and a product already
+                            // gone is passed over so the search goes on.
                             if (container.GetObjects().Contains(product))
                             {
                                 container.RemoveObject(targetObject);
                                 worker.AddObject(targetObject, Vector3Int.zero);
+                                state = SubtaskState.Complete;
+                                Stop();
+                                return;
                             }
-
-                            // A matching id completes the subtask even if the product was already
-                            // gone, leaving the worker empty-handed.
-                            state = SubtaskState.Complete;
-                            Stop();
-                            return;
                         }
                     }
                 }else

@@ -29,8 +29,9 @@ namespace DroneDepot
                 Stop();
                 return;
             }
-            EvaluatePath();
+            // Set before planning, so a Failed state from a missing path stands.
             state = SubtaskState.InProgress;
+            EvaluatePath();
         }
         public override void Stop()
         {

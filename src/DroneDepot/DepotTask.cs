@@ -144,11 +144,14 @@ namespace DroneDepot
 
         /// <summary>
         /// Moves the other task's queued requests and workers into this one, so both tasks briefly
-        /// list the same workers.
+        /// list the same workers. The requests are queued here anew, so this task drops each one
+        /// whose start condition turns false.
         /// </summary>
         public void Devour(DepotTask otherTask)
         {
-            workerRequests.AddRange(otherTask.workerRequests);
+            foreach(var taskData in new List<TaskData>(otherTask.workerRequests))
+                RequestWorker(taskData);
+            otherTask.workerRequests.Clear();
             activeWorkers.AddRange(otherTask.activeWorkers);
             foreach(var worker in otherTask.activeWorkers)
                 worker.ReplaceTaskSneaky(this);

@@ -36,6 +36,14 @@ namespace DroneDepot {
 			allRestrooms.Clear();
 		}
 
+		/// <summary>
+		/// A restroom destroyed with its scene is never unspawned, so it leaves the list here, and
+		/// the next depot sends no worker to it.
+		/// </summary>
+		void OnDestroy() {
+			allRestrooms.Remove(this);
+		}
+
 		public void Update() {
 			if (!isSpawned)
 				return;
@@ -47,8 +55,8 @@ namespace DroneDepot {
 			}
 		}
 		/// <summary>
-		/// Picks among restrooms with the smallest queueSize, then the nearest to the worker; the
-		/// first one wins ties on distance.
+		/// Picks among restrooms with the smallest queueSize (workers sent and not yet served), then
+		/// the nearest to the worker; the first one wins ties on distance.
 		/// </summary>
 		public static void RequestRestroom(Worker worker) {
 			var queueSize = int.MaxValue;
@@ -72,6 +80,7 @@ namespace DroneDepot {
 				}
 			}
 			if (foundRestroom) {
+				foundRestroom.queueSize++;
 				foundRestroom.supervisor.AssignWorker(worker, foundRestroom.workerSlotRestroom);
 				foundRestroom.supervisor.RequestOperateWorker(new TaskData(() => {
 					return allRestrooms.Count>0;
@@ -98,6 +107,7 @@ namespace DroneDepot {
 			activeWorker.UnassignTask(worker.activeTask);
 			activeWorker.StopActiveTask(true);
 			activeWorker = null;
+			queueSize--;
 		}
 	}
 }

@@ -138,15 +138,16 @@ namespace DroneDepot {
 
             bladderFill++;
             // A restroom is requested once per cycle; the flag stays set until doRestroom clears
-            // it.
-            if (bladderFill > bladderSize && !isGoingToRestroom)
+            // it. A grabbed worker has no cell, so the request and the accident wait for its
+            // release.
+            if (bladderFill > bladderSize && !isGoingToRestroom && !isGrabbed)
             {
                 Restroom.RequestRestroom(this);
                 isGoingToRestroom = true;
             }
             // Past twice the size, an accident is tried every tick; when the cell cannot take the
             // object the fill keeps rising and it tries again.
-            if(bladderFill > (bladderSize*2))
+            if(bladderFill > (bladderSize*2) && !isGrabbed)
             {
                 HaveAccident();
             }
@@ -205,7 +206,7 @@ namespace DroneDepot {
 
         /// <summary>
         /// Task state is cleared before CompleteWorker or CancelWorker, so callbacks from those see
-        /// an idle worker; a held object is then dropped on the current cell.
+        /// a worker with no task; a held object is then dropped on the current cell.
         /// </summary>
         public void StopActiveTask(bool didComplete) {
             DepotTask task = activeTask;
@@ -312,9 +313,11 @@ namespace DroneDepot {
 
         /// <summary>
         /// Task cancel and drop happen while still on the cell, before LeaveCell, because
-        /// DropObject uses the cell.
+        /// DropObject uses the cell. isGrabbed is raised first, so the worker takes up no task
+        /// while held.
         /// </summary>
         public void Grab() {
+            isGrabbed = true;
             if (isResolvingTask) {
                 StopActiveTask(false);
             }
@@ -322,7 +325,6 @@ namespace DroneDepot {
             if (isHoldingObject) {
                 DropObject(cell);
             }
-            isGrabbed = true;
             gameObject.SetLayerRecursive(2);
             LeaveCell();
         }

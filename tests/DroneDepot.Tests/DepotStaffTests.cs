@@ -14,6 +14,7 @@ namespace DroneDepot.Tests
         const string Nodes = "Canvas/Logistics/Nodes/";
         const string WiredWorld = "click Canvas/Suppliers/Panel/Scroll/Content/SupplierButton(Clone)[6]";
         const string Stock = "Canvas/Products/Panel/Scroll/Content/AmountText(Clone)";
+        const string List = "Canvas/BuildMenu/StructureList/Content/";
 
         static Vector3 At(string path) => Play.Find<Transform>(path).position;
 
@@ -58,6 +59,100 @@ namespace DroneDepot.Tests
             Assert.False(Shown(p, "Worker(Clone)"));
             Assert.Equal("16,800D", p.Text("Canvas/StatusBar/Money"));
             Assert.Matches(@"Monthy Expenses: -0D", p.Text("Canvas/StatusBar/Info"));
+        }
+
+        // A worker grabbed while carrying drops the product and takes up no task while held; held long past
+        // its need, it neither asks for the restroom nor has its accident until it is put down again.
+        [Fact]
+        public void AGrabbedWorkerStopsWorkingAndItsNeedsWaitForItsRelease()
+        {
+            var p = Play.Depot();
+            p.Run("click Canvas/PanelButtons/SuppliersButton", WiredWorld, "click Canvas/LayersMenu/LogisticsToggle",
+                $"drag {Nodes}OutputNode[0] {Nodes}InputNode[0]", "click Canvas/LayersMenu/LogisticsToggle",
+                "click Canvas/ActionsMenu/BuildToggle", "click Canvas/BuildMenu/Categories/HumanSupport", $"click {List}StructureView[6]",
+                "key RotateStructureCW", "pointer 4 4", "tap", "click Canvas/ActionsMenu/StaffToggle", Hire, "pointer 1 1", "tap",
+                "click Canvas/ActionsMenu/StaffToggle", "click Canvas/TimeMenu/x10");
+            var worker = Play.Find<Worker>("Worker(Clone)");
+            for (int i = 0; i < 100 && !worker.isHoldingObject; i++)
+            {
+                p.Run("wait 0.05");
+            }
+            var at = worker.transform.position;
+            p.Run("click Canvas/TimeMenu/Pause", $"pointer {at.x} {at.z}", "press", "wait 0.7");
+            Assert.True(worker.isGrabbed);
+            Assert.False(worker.isResolvingTask || worker.isHoldingObject);
+
+            // 25 seconds at x10 are 750 ticks, more than twice the largest bladder.
+            Assert.DoesNotContain("Exception", p.Run("click Canvas/TimeMenu/x10", "wait 25"));
+            Assert.False(worker.isResolvingTask);
+            Assert.False(Shown(p, "Puddle(Clone)"));
+            p.Run("pointer 7 5", "wait 0.2", "release", "wait 0.2");
+            Assert.True(Shown(p, "Puddle(Clone)"));
+            Assert.Contains(Play.Find<Restroom>("Restroom(Clone)").supervisor.operateTask, worker.watchingTasks);
+        }
+
+        // A worker walled into a corner can't reach the restroom, and stays put; the restroom it asked for
+        // keeps it queued, so a worker asking later is sent to the other one though it is further.
+        [Fact]
+        public void AWalledInWorkerStaysQueuedAndTheNextWorkerIsSentToTheOtherRestroom()
+        {
+            var p = Play.Depot();
+            string all = p.Run("click Canvas/ActionsMenu/BuildToggle", "click Canvas/BuildMenu/Categories/HumanSupport",
+                $"click {List}StructureView[6]", "key RotateStructureCW", "pointer 4 4", "tap", "pointer 8 6", "tap",
+                "click Canvas/BuildMenu/Categories/Conveyor", $"click {List}StructureView[0]", "pointer 1 0", "tap", "pointer 0 1", "tap",
+                "click Canvas/ActionsMenu/StaffToggle", Hire, "pointer 0 0", "tap", "click Canvas/TimeMenu/x10");
+            var restrooms = Object.FindObjectsOfType<Restroom>();
+            var near = restrooms.Single(r => r.cell.coords == new Vector3Int(4, 0, 4)).supervisor.operateTask;
+            var far = restrooms.Single(r => r.cell.coords == new Vector3Int(8, 0, 6)).supervisor.operateTask;
+            var walledIn = Play.Find<Worker>("Worker(Clone)");
+            for (int i = 0; i < 150 && walledIn.watchingTasks.Count == 0; i++)
+            {
+                all += p.Run("wait 0.1");
+            }
+            Assert.Equal(new[] { near }, walledIn.watchingTasks);
+
+            all += p.Run(Hire, "pointer 4 6", "tap");
+            var next = Object.FindObjectsOfType<Worker>().Single(w => w != walledIn);
+            for (int i = 0; i < 150 && next.watchingTasks.Count == 0; i++)
+            {
+                all += p.Run("wait 0.1");
+            }
+            Assert.Equal(new[] { far }, next.watchingTasks);
+            Assert.Equal(Vector3.zero, walledIn.transform.position);
+            Assert.DoesNotContain("Exception", all);
+        }
+
+        // A new shelving at (8,3) makes a second storage zone, fed by the scanner's belt with no one to carry:
+        // the item at the belt's end waits for a worker. A shelving at (8,5) merges that zone into the first,
+        // and its request with it; once the item is taken away by hand, a worker put on the shelf has nothing
+        // left to carry.
+        [Fact]
+        public void ARequestMovedByAZoneMergeIsDroppedWhenItsItemIsTakenAway()
+        {
+            var p = Play.Depot();
+            var state = Play.Find<DepotController>("Depot").state;
+            p.Run("click Canvas/PanelButtons/SuppliersButton", WiredWorld, "click Canvas/ActionsMenu/BuildToggle",
+                "click Canvas/BuildMenu/Categories/Storage", $"click {List}StructureView[6]", "pointer 8 3", "tap", "key Cancel",
+                "click Canvas/LayersMenu/LogisticsToggle", $"drag {Nodes}OutputNode[0] {Nodes}InputNode[0]",
+                $"drag {Nodes}OutputNode[1] {Nodes}HybridNode[1]", "click Canvas/LayersMenu/LogisticsToggle",
+                "click Canvas/ActionsMenu/StaffToggle", Hire, "pointer 1 1", "tap", Hire, "pointer 1 2", "tap",
+                "click Canvas/ActionsMenu/StaffToggle", "click Canvas/TimeMenu/x10");
+            var first = state.zones[0].node.supervisor.transportTask;
+            var second = state.zones[1].node.supervisor.transportTask;
+            for (int i = 0; i < 200 && second.workerRequests.Count == 0; i++)
+            {
+                p.Run("wait 0.1");
+            }
+            var request = Assert.Single(second.workerRequests);
+
+            p.Run("click Canvas/TimeMenu/Pause", "click Canvas/ActionsMenu/BuildToggle", "click Canvas/BuildMenu/Categories/Storage",
+                $"click {List}StructureView[6]", "pointer 8 5", "tap", "key Cancel", "click Canvas/ActionsMenu/BuildToggle");
+            Assert.Single(state.zones);
+            Assert.Equal(new[] { request }, first.workerRequests);
+            var item = Play.Find<ConveyorOutput>("ConveyorOutput(Clone)").GetObjects().Single().transform.position;
+            p.Run($"pointer {item.x} {item.z}", "press", "wait 0.7", "pointer 4 5", "wait 0.3", "release", "click Canvas/TimeMenu/Normal", "wait 0.6");
+            Assert.DoesNotContain(request, first.workerRequests);
+            Assert.DoesNotContain("Exception", p.Run("click Canvas/ActionsMenu/StaffToggle", Hire, "pointer 6 6", "tap", "wait 1"));
         }
 
         [Fact]
