@@ -161,6 +161,8 @@ namespace DroneDepot
                     path2 = Application.streamingAssetsPath + "/SaveData/workers2.txt";
                     path3 = Application.streamingAssetsPath + "/SaveData/connections2.txt";
                 }
+                // A slot that was never saved has nothing to load.
+                if (!File.Exists(path)) return;
                 // Layout is loaded before workers so worker cells already hold their structures.
                 LoadLayout(path);
                 LoadWorkers(path2);
