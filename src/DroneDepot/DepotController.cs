@@ -335,7 +335,7 @@ namespace DroneDepot
             }
             
             // Taken out of the build record, so a save no longer lists it.
-            buildList = buildList?.Replace(StructureRecord(structure, structure.rotation), "");
+            buildList = buildList?.Replace(StructureRecord((structure.prefab as Structure).name, cell.coords, structure.rotation), "");
             view.ShowWarningStamp(string.Format("+{0}D", structure.cost), cell.coords);
             // Deleting refunds the full cost.
             company.state.money.Gain(structure.cost);
@@ -348,7 +348,7 @@ namespace DroneDepot
             int rotation = cell.structure.rotation;
             cell.structure.RotateClockwise();
             // The build record takes the new rotation, so a save loads the structure as it stands.
-            buildList = buildList?.Replace(StructureRecord(cell.structure, rotation), StructureRecord(cell.structure, cell.structure.rotation));
+            buildList = buildList?.Replace(StructureRecord((cell.structure.prefab as Structure).name, cell.coords, rotation), StructureRecord((cell.structure.prefab as Structure).name, cell.coords, cell.structure.rotation));
         }
         #endregion
 
@@ -429,7 +429,7 @@ namespace DroneDepot
         
         public void LogBuildStructure(PendingStructure pendingStructure)
         {
-            buildList += (pendingStructure.prefab).name + "\n" + pendingStructure.cell.coords.x + "\n" + pendingStructure.cell.coords.z + "\n" + pendingStructure.rotation + "\n";
+            buildList += StructureRecord(pendingStructure.prefab.name, pendingStructure.cell.coords, pendingStructure.rotation);
         }
         public void LogAssignWorker(Worker worker, Cell cell)
         {
@@ -438,11 +438,11 @@ namespace DroneDepot
         }
 
         /// <summary>
-        /// A placed structure's record as LogBuildStructure writes it, with the given rotation.
+        /// A structure's build record: name, x, z and rotation, a line each, as LoadLayout reads it.
         /// </summary>
-        private string StructureRecord(Structure structure, int rotation)
+        private string StructureRecord(string name, Vector3Int coords, int rotation)
         {
-            return (structure.prefab as Structure).name + "\n" + structure.cell.coords.x + "\n" + structure.cell.coords.z + "\n" + rotation + "\n";
+            return name + "\n" + coords.x + "\n" + coords.z + "\n" + rotation + "\n";
         }
 
         /// <summary>
