@@ -71,21 +71,21 @@ namespace DroneDepot.CityProto
         public void ShowDepot(DepotData data)
         {
             // A depot with suppliers shows "Infinite" available DPS instead of its stored number.
-            string text0 = data.hasSuppliers ? "Infinite" : data.availableDps.ToString("n2");
+            string availableDps = data.hasSuppliers ? "Infinite" : data.availableDps.ToString("n2");
             // "n2" gives group separators and two decimals; for example, 1234.5 shows as 1,234.50.
-            string text1 = $"Local DPS:\t\t\t<b>{data.localDps.ToString("n2")}</b>";
-            string text2 = $"Blimp DPS:\t\t<b>{data.blimpDps.ToString("n2")}</b>";
-            string text3 = $"Research:\t\t\t<b>{data.rps.ToString("n2")}</b>";
-            string text4 = $"Available DPS:\t\t<b>{text0}</b>";
-            string text5 = $"Generated DPS:\t\t<b>{data.generatedDps.ToString("n2")}</b>";
-            string text6 = $"Demand DPS:\t\t<b>{data.demandDps.ToString("n2")}</b>";
-            string text7 = $"Upkeep Cost:\t\t<b>${data.upkeep.ToString("n2")}/sec</b>";
+            string localDpsLine = $"Local DPS:\t\t\t<b>{data.localDps.ToString("n2")}</b>";
+            string blimpDpsLine = $"Blimp DPS:\t\t<b>{data.blimpDps.ToString("n2")}</b>";
+            string researchLine = $"Research:\t\t\t<b>{data.rps.ToString("n2")}</b>";
+            string availableDpsLine = $"Available DPS:\t\t<b>{availableDps}</b>";
+            string generatedDpsLine = $"Generated DPS:\t\t<b>{data.generatedDps.ToString("n2")}</b>";
+            string demandDpsLine = $"Demand DPS:\t\t<b>{data.demandDps.ToString("n2")}</b>";
+            string upkeepLine = $"Upkeep Cost:\t\t<b>${data.upkeep.ToString("n2")}/sec</b>";
 
             depotId = data.id;
             nameText.text = data.name;
-            detailText1.text = $"{text1}\n{text2}\n{text3}";
-            detailText2.text = $"{text4}\n{text5}\n{text6}";
-            upkeepText.text = $"{text7}";
+            detailText1.text = $"{localDpsLine}\n{blimpDpsLine}\n{researchLine}";
+            detailText2.text = $"{availableDpsLine}\n{generatedDpsLine}\n{demandDpsLine}";
+            upkeepText.text = upkeepLine;
 
             // Views are reused by index, and a new one is spawned only when the list is shorter
             // than the data. Each spawned view forwards its callbacks to this menu's events.
@@ -93,10 +93,10 @@ namespace DroneDepot.CityProto
             {
                 if (squares.Count <= i)
                 {
-                    var sqViewu = squarePool.Spawn<ProtoSquareView>();
-                    sqViewu.onUpgrade = (id) => onSquareUpgrade?.Invoke(id);
-                    sqViewu.onDestroy = (id) => onSquareDestroy?.Invoke(id);
-                    squares.Add(sqViewu);
+                    var squareView = squarePool.Spawn<ProtoSquareView>();
+                    squareView.onUpgrade = (id) => onSquareUpgrade?.Invoke(id);
+                    squareView.onDestroy = (id) => onSquareDestroy?.Invoke(id);
+                    squares.Add(squareView);
                 }
                 squares[i].ShowSquare(data.squares[i]);
             }
@@ -112,10 +112,10 @@ namespace DroneDepot.CityProto
             {
                 if (routes.Count <= i)
                 {
-                    var sqViewu = routePool.Spawn<ProtoRouteView>();
-                    sqViewu.onAddBlimp = (id) => onRouteAddBlimp?.Invoke(id);
-                    sqViewu.onRemoveBlimp = (id) => onRouteRemoveBlimp?.Invoke(id);
-                    routes.Add(sqViewu);
+                    var routeView = routePool.Spawn<ProtoRouteView>();
+                    routeView.onAddBlimp = (id) => onRouteAddBlimp?.Invoke(id);
+                    routeView.onRemoveBlimp = (id) => onRouteRemoveBlimp?.Invoke(id);
+                    routes.Add(routeView);
                 }
                 routes[i].ShowRoute(data.routes[i]);
             }
