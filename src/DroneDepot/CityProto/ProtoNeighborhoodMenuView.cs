@@ -29,15 +29,15 @@ namespace DroneDepot.CityProto
 
         public void ShowNeighborhood(NeighborhoodData data)
         {
-            string text0 = $"Wealth:\t\t\t\t<b>{data.wealth.ToString("n2")}</b>";
-            string text1 = $"Lots:\t\t\t\t\t<b>{data.lots}</b>";
-            string text2 = $"Residents/Lot:\t\t\t<b>{data.avgDensity}</b>";
+            string wealthLine = $"Wealth:\t\t\t\t<b>{data.wealth.ToString("n2")}</b>";
+            string lotsLine = $"Lots:\t\t\t\t\t<b>{data.lots}</b>";
+            string densityLine = $"Residents/Lot:\t\t\t<b>{data.avgDensity}</b>";
             // Density and demand are printed with no format string, so they show the default float
             // text.
-            string text5 = $"Total DPS Demand:\t\t<b>{data.totalDemand}</b>";
+            string demandLine = $"Total DPS Demand:\t\t<b>{data.totalDemand}</b>";
 
             nameText.text = data.name;
-            detailText.text = $"{text0}\n{text1}\n{text2}\n{text5}";
+            detailText.text = $"{wealthLine}\n{lotsLine}\n{densityLine}\n{demandLine}";
         }
     }
 }

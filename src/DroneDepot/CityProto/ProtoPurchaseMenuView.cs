@@ -39,15 +39,15 @@ namespace DroneDepot.CityProto
         /// </summary>
         public void ShowDepot(DepotData data)
         {
-            string text0 = data.hasSuppliers ? "Yes" : "No";
-            string text1 = $"Has Suppliers:\t\t<b>{text0}</b>";
-            string text2 = $"Lots In Range:\t\t<b>{data.lotsInRange}</b>";
+            string hasSuppliers = data.hasSuppliers ? "Yes" : "No";
+            string suppliersLine = $"Has Suppliers:\t\t<b>{hasSuppliers}</b>";
+            string lotsLine = $"Lots In Range:\t\t<b>{data.lotsInRange}</b>";
             // Demand uses one decimal, unlike the two used in the depot menu.
-            string text3 = $"Demand In Range:\t<b>{data.demandDps.ToString("n1")} DPS</b>";
+            string demandLine = $"Demand In Range:\t<b>{data.demandDps.ToString("n1")} DPS</b>";
             
             depotId = data.id;
             nameText.text = data.name;
-            detailText.text = $"{text1}\n{text2}\n{text3}";
+            detailText.text = $"{suppliersLine}\n{lotsLine}\n{demandLine}";
             // The price gets thousands separators, so 12500 shows as 12,500.
             buttonText.text = $"Buy Depot (${VoHelp.AddCommas(data.price)})";
 

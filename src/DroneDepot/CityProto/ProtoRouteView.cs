@@ -37,11 +37,11 @@ namespace DroneDepot.CityProto
             routeId = data.id;
             // The loaded amount is rounded to a whole number with "n0"; capacity is printed
             // unformatted.
-            string text0 = $"Loading Blimp:\t\t<b>{data.currentlyLoaded.ToString("n0")} / {data.maxCapacity}</b>";
-            string text1 = $"Docked Blimps:\t\t<b>{data.numDockedBlimps}</b>";
-            string text2 = $"Total Blimps:\t\t<b>{data.numBlimps}</b>";
+            string loadingLine = $"Loading Blimp:\t\t<b>{data.currentlyLoaded.ToString("n0")} / {data.maxCapacity}</b>";
+            string dockedLine = $"Docked Blimps:\t\t<b>{data.numDockedBlimps}</b>";
+            string totalLine = $"Total Blimps:\t\t<b>{data.numBlimps}</b>";
             destinationName.text = data.destinationName;
-            details.text = $"{text2}\n{text1}\n{text0}";
+            details.text = $"{totalLine}\n{dockedLine}\n{loadingLine}";
         }
     }
 }
