@@ -74,7 +74,7 @@ namespace DroneDepot.CityProto
             }
 
             // despawn extra icons
-            for (int i = depots.Length; i < depotIcons.Count; --i, ++i) {
+            for (int i = depots.Length; i < depotIcons.Count;) {
                 depotIconPool.Despawn<ProtoDepotIconView>(depotIcons[i]);
                 depotIcons.Remove(depotIcons[i]);
             }

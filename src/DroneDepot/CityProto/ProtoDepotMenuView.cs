@@ -101,7 +101,7 @@ namespace DroneDepot.CityProto
                 squares[i].ShowSquare(data.squares[i]);
             }
             // Views past the new data length go back to the pool and are dropped from the list.
-            for (int i = data.squares.Length; i < squares.Count; i--, i++)
+            for (int i = data.squares.Length; i < squares.Count;)
             {
                 squarePool.Despawn<ProtoSquareView>(squares[i]);
                 squares.Remove(squares[i]);
@@ -119,7 +119,7 @@ namespace DroneDepot.CityProto
                 }
                 routes[i].ShowRoute(data.routes[i]);
             }
-            for (int i = data.routes.Length; i < routes.Count; i--, i++)
+            for (int i = data.routes.Length; i < routes.Count;)
             {
                 routePool.Despawn<ProtoRouteView>(routes[i]);
                 routes.Remove(routes[i]);
