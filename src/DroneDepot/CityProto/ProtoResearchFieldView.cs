@@ -44,7 +44,7 @@ namespace DroneDepot.CityProto
             buttonText.text = $"{data.name}\n<b>{data.curValue} -> {data.nextValue}";
             progressText.text = $"{data.curResearch.ToString("n2")} / {data.goalResearch.ToString("n2")}";
             // A goal of zero with positive progress gives infinity, which the clamp caps at 1.
-            percent = (float)data.curResearch / (float)data.goalResearch;
+            percent = data.curResearch / data.goalResearch;
             // Setting isOn from data must not echo back as a player start or stop, so events are
             // suppressed around it.
             ignoreEvents = true;
