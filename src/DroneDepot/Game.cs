@@ -366,12 +366,12 @@ namespace DroneDepot
     
                 
                 // the line renderers for the gray roads.
-                ComponentAccessor<PositionComponent> accessor2 = positionPool.GetComponents();
-                IndexReader<PositionComponent> reader2 = positionPool.GetIndices();
-                ComponentIndex<PositionComponent> index3 = reader2.Read(roadNodeA);
-                ComponentIndex<PositionComponent> index4 = reader2.Read(roadNodeB);
-                float3 positionA = accessor2.Read(index3).position;
-                float3 positionB = accessor2.Read(index4).position;
+                ComponentAccessor<PositionComponent> positionAccessor = positionPool.GetComponents();
+                IndexReader<PositionComponent> positionReader = positionPool.GetIndices();
+                ComponentIndex<PositionComponent> positionIndexA = positionReader.Read(roadNodeA);
+                ComponentIndex<PositionComponent> positionIndexB = positionReader.Read(roadNodeB);
+                float3 positionA = positionAccessor.Read(positionIndexA).position;
+                float3 positionB = positionAccessor.Read(positionIndexB).position;
 
                 LineRendererComponent lineComponent = new LineRendererComponent()
                 {
