@@ -82,7 +82,7 @@ namespace DroneDepot
             // dropping below a storage block's capacity will free up the associated memory.
             roadPool = new ComponentPool<RoadComponent>(poolCapacity*2, world);
             // Roads and their line renderers get twice the normal pool capacity. The static road
-            // brush below uses the same 131070.
+            // brush below uses the same capacity.
             linePoolRoads = new ComponentPool<LineRendererComponent>(poolCapacity*2, world);
             trajectoryPool = new ComponentPool<TrajectoryComponent>(poolCapacity, world);
             positionPool = new ComponentPool<PositionComponent>(poolCapacity, world);
@@ -172,7 +172,7 @@ namespace DroneDepot
             // two brushes, which are equivalent to shapes draw commands in that they just describe how something will be drawn.
             // one brush is for rendering the road grid, which is static.
             // the other brush is for rendering colonies, routes, and empty lots. non-static.
-            lineSystem.RegisterBrush(roadLineMaterial, linePoolRoads, true, 131070);
+            lineSystem.RegisterBrush(roadLineMaterial, linePoolRoads, true, poolCapacity*2);
             lineSystem.RegisterBrush(routeLineMaterial, linePoolRoutes, false, poolCapacity);
             // Fixed seed: the same city always produces the same depot sizes, lot counts and
             // prices.
@@ -182,7 +182,7 @@ namespace DroneDepot
             CompanyComponent company = new CompanyComponent()
             {
                 money = gameplayVariables.startingMoney,
-                researching = 65535
+                researching = ushort.MaxValue
             };
             // The player entity carries the company component that holds the starting money.
             companyPool.CreateComponent(company, player);
