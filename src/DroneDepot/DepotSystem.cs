@@ -829,7 +829,7 @@ namespace DroneDepot
 
                     float loaded = 0;
 
-                    int numError = 0;
+                    int numDocked = 0;
 
                     // The count reported as docked blimps includes the loading blimp only when the
                     // depot has blimp output, and adds every blimp waiting with an empty hold.
@@ -840,7 +840,7 @@ namespace DroneDepot
                         loaded = blimpPool.GetComponents().Read(loadingIdx).loadedDeliveries;
 
                         if (depot.bps > 0){
-                            numError++;
+                            numDocked++;
                         }
                     }
 
@@ -856,7 +856,7 @@ namespace DroneDepot
 
                         if (component.outgoing > 0 && component.loadedDeliveries == 0)
                         {
-                            numError++;
+                            numDocked++;
                         }
                     }
 
@@ -869,7 +869,7 @@ namespace DroneDepot
                     // drone range.
                     depotData[depotIndex.value].routes[i].distance = routeComponent.distance * 0.01f;
                     depotData[depotIndex.value].routes[i].numBlimps = blimpListPool.GetComponents().GetListLength(blimpElemIndex);
-                    depotData[depotIndex.value].routes[i].numDockedBlimps = numError;
+                    depotData[depotIndex.value].routes[i].numDockedBlimps = numDocked;
                 }
             }
         }
@@ -1025,19 +1025,18 @@ namespace DroneDepot
 
                         trajectoryComponent.start = previousEnd;
 
-                        // The name homeEntityIdx here refers to the route's destination depot,
-                        // which receives the cargo.
-                        ComponentIndex<DepotComponent> homeEntityIdx = depotPool.GetIndices().Read(routeComp.destination);
+                        // The route's destination depot receives the cargo.
+                        ComponentIndex<DepotComponent> destinationIdx = depotPool.GetIndices().Read(routeComp.destination);
 
                         ComponentAccessor<DepotComponent> depotAccess = depotPool.GetComponents();
 
-                        DepotComponent depotComponent = depotAccess.Read(homeEntityIdx);
+                        DepotComponent depotComponent = depotAccess.Read(destinationIdx);
 
                         depotComponent.availableDeliveries += blimp.loadedDeliveries;
 
                         depotAccess = depotPool.GetComponents();
 
-                        depotAccess.Write(homeEntityIdx, depotComponent);
+                        depotAccess.Write(destinationIdx, depotComponent);
 
                         blimp.loadedDeliveries = 0;
 
@@ -1335,9 +1334,9 @@ namespace DroneDepot
 
                         target = roadPool.GetComponents().Read(roadIndex).nodeA;
 
-                        ComponentIndex<PositionComponent> targevec = positionIndex.Read(target);
+                        ComponentIndex<PositionComponent> targetIndex = positionIndex.Read(target);
 
-                        dist = math.distance(positionComponent.position, positions.Read(targevec).position);
+                        dist = math.distance(positionComponent.position, positions.Read(targetIndex).position);
                     }while(dist > gameplayVariables.baseDroneRange + companyComponent.droneRangeLevel * gameplayVariables.droneRangePerLevel && --draws > 0);
                     if (draws == 0)
                         target = entity;
