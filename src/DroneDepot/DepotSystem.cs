@@ -779,29 +779,27 @@ namespace DroneDepot
 
                 depotData[depotIndex.value].squares = new SquareData[numSquares];
 
-                int j = 0;
-
-                for (int i = 0; i < numSquares; ++j, ++i)
+                for (int i = 0; i < numSquares; ++i)
                 {
                     DepotSquareElement elem = squares.Read(squareListIndex, i);
 
                     // The square id uses the same depot * 128 + slot packing that UpgradeSquare
                     // and DestroySquare decode.
                     depotData[depotIndex.value].squares[i].id = (uint)(depotIndex.value * 128 + i);
-                    depotData[depotIndex.value].squares[j].type = elem.type;
+                    depotData[depotIndex.value].squares[i].type = elem.type;
 
                     switch (elem.type)
                     {
                         case SquareType.Empty:
                             break;
                         case SquareType.Dps:
-                            depotData[depotIndex.value].squares[j].power = gameplayVariables.baseDPS + elem.level * gameplayVariables.DPSPerLevel;
+                            depotData[depotIndex.value].squares[i].power = gameplayVariables.baseDPS + elem.level * gameplayVariables.DPSPerLevel;
                             break;
                         case SquareType.BlimpDps:
-                            depotData[depotIndex.value].squares[j].power = gameplayVariables.baseBlimpDPS + elem.level * gameplayVariables.BlimpDPSPerLevel;
+                            depotData[depotIndex.value].squares[i].power = gameplayVariables.baseBlimpDPS + elem.level * gameplayVariables.BlimpDPSPerLevel;
                             break;
                         case SquareType.Research:
-                            depotData[depotIndex.value].squares[j].power = gameplayVariables.baseResearchSpeed + elem.level * gameplayVariables.researchSpeedPerLevel;
+                            depotData[depotIndex.value].squares[i].power = gameplayVariables.baseResearchSpeed + elem.level * gameplayVariables.researchSpeedPerLevel;
                             break;
                     }
                 }
