@@ -42,9 +42,9 @@ public class FoldoutView : MonoBehaviour
         toggle.onValueChanged.RemoveListener(OnToggle);
     }
 
-    private void OnToggle(bool flag)
+    private void OnToggle(bool isOpen)
     {
-        animator.SetBool("Open", flag);
-        onToggle?.Invoke(flag);
+        animator.SetBool("Open", isOpen);
+        onToggle?.Invoke(isOpen);
     }
 }

@@ -20,9 +20,9 @@ namespace DroneDepot
         private void OnEnable()
         {
             // Assigned rather than added, so each button has exactly one listener while enabled.
-            buildToggle.onToggle = (flag) => onToggleBuildMenu?.Invoke(flag);
-            workerToggle.onToggle = (flag) => onToggleWorkerMenu?.Invoke(flag);
-            robotToggle.onToggle = (flag) => onToggleRobotMenu?.Invoke(flag);
+            buildToggle.onToggle = (isOn) => onToggleBuildMenu?.Invoke(isOn);
+            workerToggle.onToggle = (isOn) => onToggleWorkerMenu?.Invoke(isOn);
+            robotToggle.onToggle = (isOn) => onToggleRobotMenu?.Invoke(isOn);
         }
         private void OnDisable()
         {
