@@ -68,19 +68,19 @@ namespace DroneDepot
             {
                 onSelectCategory?.Invoke(displayingCategory);
             }
-            Task a = categoryView.Open();
-            Task b = structureListView.Open();
+            Task categoryOpening = categoryView.Open();
+            Task structureListOpening = structureListView.Open();
             // Both panels animate at the same time; the object is only deactivated on Close after
             // both finish.
-            await Task.WhenAll(new Task[] { a, b});
+            await Task.WhenAll(new Task[] { categoryOpening, structureListOpening});
 
         }
 
         public async Task Close()
         {
-            Task a = structureListView.Close();
-            Task b = categoryView.Close();
-            await Task.WhenAll(new Task[]{ a, b});
+            Task structureListClosing = structureListView.Close();
+            Task categoryClosing = categoryView.Close();
+            await Task.WhenAll(new Task[]{ structureListClosing, categoryClosing});
             gameObject.SetActive(false);
         }
 
