@@ -116,56 +116,56 @@ namespace DroneDepot
         private void Update()
         {
             // Defaults used when none of the numbered Save or Load actions fire this frame.
-            string path = Application.streamingAssetsPath + "/SaveData/layout.txt";
-            string path2 = Application.streamingAssetsPath + "/SaveData/workers.txt";
-            string path3 = Application.streamingAssetsPath + "/SaveData/connections.txt";
+            string layoutPath = Application.streamingAssetsPath + "/SaveData/layout.txt";
+            string workersPath = Application.streamingAssetsPath + "/SaveData/workers.txt";
+            string connectionsPath = Application.streamingAssetsPath + "/SaveData/connections.txt";
             if (VodeoInput.I.IsActionTriggered("Save1") || VodeoInput.I.IsActionTriggered("Save2"))
             {
                 if (VodeoInput.I.IsActionTriggered("Save1"))
                 {
-                    path = Application.streamingAssetsPath + "/SaveData/layout1.txt";
-                    path2 = Application.streamingAssetsPath + "/SaveData/workers1.txt";
-                    path3 = Application.streamingAssetsPath + "/SaveData/connections1.txt";
+                    layoutPath = Application.streamingAssetsPath + "/SaveData/layout1.txt";
+                    workersPath = Application.streamingAssetsPath + "/SaveData/workers1.txt";
+                    connectionsPath = Application.streamingAssetsPath + "/SaveData/connections1.txt";
                 }
                 else if (VodeoInput.I.IsActionTriggered("Save2"))
                 {
-                    path = Application.streamingAssetsPath + "/SaveData/layout2.txt";
-                    path2 = Application.streamingAssetsPath + "/SaveData/workers2.txt";
-                    path3 = Application.streamingAssetsPath + "/SaveData/connections2.txt";
+                    layoutPath = Application.streamingAssetsPath + "/SaveData/layout2.txt";
+                    workersPath = Application.streamingAssetsPath + "/SaveData/workers2.txt";
+                    connectionsPath = Application.streamingAssetsPath + "/SaveData/connections2.txt";
                 }
                 Debug.Log("Saving...");
                 Debug.Log(buildList);
                 // Only layouts and workers are written; the connection path is computed but not
                 // used.
-                StreamWriter sw = new StreamWriter(path, false);
-                sw.WriteLine(buildList);
-                sw.Flush();
-                sw.Close();
-                StreamWriter sw2 = new StreamWriter(path2, false);
-                sw2.WriteLine(workerList);
-                sw2.Flush();
-                sw2.Close();
+                StreamWriter layoutWriter = new StreamWriter(layoutPath, false);
+                layoutWriter.WriteLine(buildList);
+                layoutWriter.Flush();
+                layoutWriter.Close();
+                StreamWriter workersWriter = new StreamWriter(workersPath, false);
+                workersWriter.WriteLine(workerList);
+                workersWriter.Flush();
+                workersWriter.Close();
 
             }
             if (VodeoInput.I.IsActionTriggered("Load1") || VodeoInput.I.IsActionTriggered("Load2"))
             {
                 if (VodeoInput.I.IsActionTriggered("Load1"))
                 {
-                    path = Application.streamingAssetsPath + "/SaveData/layout1.txt";
-                    path2 = Application.streamingAssetsPath + "/SaveData/workers1.txt";
-                    path3 = Application.streamingAssetsPath + "/SaveData/connections1.txt";
+                    layoutPath = Application.streamingAssetsPath + "/SaveData/layout1.txt";
+                    workersPath = Application.streamingAssetsPath + "/SaveData/workers1.txt";
+                    connectionsPath = Application.streamingAssetsPath + "/SaveData/connections1.txt";
                 }
                 else if (VodeoInput.I.IsActionTriggered("Load2"))
                 {
-                    path = Application.streamingAssetsPath + "/SaveData/layout2.txt";
-                    path2 = Application.streamingAssetsPath + "/SaveData/workers2.txt";
-                    path3 = Application.streamingAssetsPath + "/SaveData/connections2.txt";
+                    layoutPath = Application.streamingAssetsPath + "/SaveData/layout2.txt";
+                    workersPath = Application.streamingAssetsPath + "/SaveData/workers2.txt";
+                    connectionsPath = Application.streamingAssetsPath + "/SaveData/connections2.txt";
                 }
                 // A slot that was never saved has nothing to load.
-                if (!File.Exists(path)) return;
+                if (!File.Exists(layoutPath)) return;
                 // Layout is loaded before workers so worker cells already hold their structures.
-                LoadLayout(path);
-                LoadWorkers(path2);
+                LoadLayout(layoutPath);
+                LoadWorkers(workersPath);
 
             }
         }
