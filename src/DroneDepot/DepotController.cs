@@ -411,20 +411,20 @@ namespace DroneDepot
 
         private void OnAddZone(DepotZone zone)
         {
-            var go = zonePool.Spawn<DepotZoneController>();
-            go.SetZone(zone, state.grid);
+            var zoneController = zonePool.Spawn<DepotZoneController>();
+            zoneController.SetZone(zone, state.grid);
         
-            zones.Add(go);
+            zones.Add(zoneController);
         }
 
         private void OnRemoveZone(DepotZone zone)
         {
             // Single throws unless exactly one controller matches the zone.
-            var go = zones.Single(zc => zc.zone == zone);
-            go.ClearZone();
-            zones.Remove(go);
+            var zoneController = zones.Single(zc => zc.zone == zone);
+            zoneController.ClearZone();
+            zones.Remove(zoneController);
 
-            zonePool.Despawn(go.gameObject);
+            zonePool.Despawn(zoneController.gameObject);
         }
         
         public void LogBuildStructure(PendingStructure pendingStructure)
