@@ -659,7 +659,7 @@ namespace DroneDepot
 
             // Movement
 
-            var buttonPressed = VodeoInput.I.GetAction("Move");
+            var moveAction = VodeoInput.I.GetAction("Move");
 
             var moveDir = VodeoInput.I.GetActionVector("Move");
             
@@ -673,7 +673,7 @@ namespace DroneDepot
             {
                 if(moveDir.y > 0f)
                 {
-                    var down = VodeoInput.I.IsActionDown(buttonPressed);
+                    var down = VodeoInput.I.IsActionDown(moveAction);
                     if (down) 
                     { 
                         // A new press starts at the minimum speed scaled by stick magnitude;
@@ -691,7 +691,7 @@ namespace DroneDepot
                 }
                 else if(moveDir.y < 0f)
                 {
-                    if (VodeoInput.I.IsActionDown(buttonPressed)) { camVel.y = -camMinSpeed * Mathf.Abs(moveDir.y); }
+                    if (VodeoInput.I.IsActionDown(moveAction)) { camVel.y = -camMinSpeed * Mathf.Abs(moveDir.y); }
                     if (camVel.y <= 0)
                     {
                         camVel.y -= camAccel * Time.unscaledDeltaTime * Mathf.Abs(moveDir.y);
@@ -708,7 +708,7 @@ namespace DroneDepot
 
                 if (moveDir.x > 0f)
                 {
-                    if (VodeoInput.I.IsActionDown(buttonPressed)) { camVel.x = camMinSpeed * Mathf.Abs(moveDir.x); }
+                    if (VodeoInput.I.IsActionDown(moveAction)) { camVel.x = camMinSpeed * Mathf.Abs(moveDir.x); }
                     if (camVel.x >= 0)
                     {
                         camVel.x += camAccel * Time.unscaledDeltaTime * Mathf.Abs(moveDir.x);
@@ -720,7 +720,7 @@ namespace DroneDepot
                 }
                 else if (moveDir.x < 0f)
                 {
-                    if (VodeoInput.I.IsActionDown(buttonPressed)) { camVel.x = -camMinSpeed * Mathf.Abs(moveDir.x); }
+                    if (VodeoInput.I.IsActionDown(moveAction)) { camVel.x = -camMinSpeed * Mathf.Abs(moveDir.x); }
                     if (camVel.x <= 0)
                     {
                         camVel.x -= camAccel * Time.unscaledDeltaTime * Mathf.Abs(moveDir.x);
