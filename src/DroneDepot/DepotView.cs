@@ -425,7 +425,7 @@ namespace DroneDepot
                                 {
                                     if (pointer.lifetime > dragTime || pointer.hasMoved)
                                     {
-                                        GrabObject(highlightEntity as IDepotGrabEntity);
+                                        GrabObject(grabEntity);
                                     }
                                 }
                             }
@@ -769,7 +769,7 @@ namespace DroneDepot
 
                 var outline = pendingStructure.outline;
 
-                if ((bool)outline)
+                if (outline)
                 {
                     outline.enabled = true;
                 }
