@@ -501,7 +501,7 @@ namespace DroneDepot
             // Layer 2 is set on the hover object so it does not block raycasts while being placed.
             unspawnedGrabEntity = Instantiate(prefab as MonoBehaviour) as IDepotGrabEntity;
             pendingDropPrefab = prefab;
-            VoHelp.SetLayerRecursive(unspawnedGrabEntity.hoverGameObject, 2, -1);
+            VoHelp.SetLayerRecursive(unspawnedGrabEntity.hoverGameObject, (int)GameLayer.IgnoreRaycast, (int)GameLayer.None);
 
             view.GrabObject(unspawnedGrabEntity, true);
 

@@ -21,7 +21,7 @@ namespace DroneDepot
         {
             grabbedFrom = containers.Count > 0 ? containers[0] : null;
             LeaveContainers();
-            gameObject.SetLayerRecursive(2);
+            gameObject.SetLayerRecursive((int)GameLayer.IgnoreRaycast);
         }
 
         /// <summary>
@@ -30,7 +30,7 @@ namespace DroneDepot
         /// </summary>
         public void Release(Cell onCell)
         {
-            gameObject.SetLayerRecursive(8);
+            gameObject.SetLayerRecursive((int)GameLayer.HoverEntity);
 
             var container = onCell.GetTopContainer();
             if (!container.CanAddObject(this, Vector3Int.zero))

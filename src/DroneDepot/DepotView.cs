@@ -765,7 +765,7 @@ namespace DroneDepot
                 pendingStructure.transform.rotation = DepotGrid.GetQuaternion(pendingStructure.rotation);
 
                 // Layer 2 is applied to the whole preview hierarchy.
-                VoHelp.SetLayerRecursive(pendingStructure.gameObject, 2);
+                VoHelp.SetLayerRecursive(pendingStructure.gameObject, (int)GameLayer.IgnoreRaycast);
 
                 var outline = pendingStructure.outline;
 
