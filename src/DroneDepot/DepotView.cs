@@ -214,12 +214,12 @@ namespace DroneDepot
             if (isValidPlacement)
             {
                 SetOutlineBehavior(OutlineBehavior.FillLight);
-                pendingStructure.outline.color = 0;
+                pendingStructure.outline.color = (int)OutlineColor.White;
             }
             else
             {
                 SetOutlineBehavior(OutlineBehavior.FillHeavy);
-                pendingStructure.outline.color = 1;
+                pendingStructure.outline.color = (int)OutlineColor.Red;
 
                 // The stamp and sound fire only on the first frame of a press, not on every frame
                 // the placement stays invalid.
@@ -294,7 +294,7 @@ namespace DroneDepot
                 cell = hoverEntity.cell;
             }
 
-            grabEntity.outline.color = 0;
+            grabEntity.outline.color = (int)OutlineColor.White;
 
             // A click ends the grab, except on the frame the grab began.
             var isReleased = pointer.isClick && !grabbedThisFrame;
@@ -333,7 +333,7 @@ namespace DroneDepot
 
                     if (!placeOK)
                     {
-                        grabEntity.outline.color = 1;
+                        grabEntity.outline.color = (int)OutlineColor.Red;
                     }
                 }
             }
@@ -563,13 +563,13 @@ namespace DroneDepot
 
                 // Colour 0 marks an entity that can be grabbed now, 1 one that is grabbable but
                 // blocked.
-                highlightEntity.outline.color = editEntity.canGrab ? 0 : 1;
+                highlightEntity.outline.color = (int)(editEntity.canGrab ? OutlineColor.White : OutlineColor.Red);
 
                 SetOutlineBehavior(OutlineBehavior.Outline);
             }
             else
             {
-                highlightEntity.outline.color = 0;
+                highlightEntity.outline.color = (int)OutlineColor.White;
 
                 SetOutlineBehavior(OutlineBehavior.FillLight);
 
