@@ -7,9 +7,9 @@ namespace DroneDepot{
         /// <summary>
         /// 0 means paused and 1 means normal speed.
         /// </summary>
-        public int timeMode { get; set; } = 1;
+        public int timeMode { get; set; } = (int)TimeMode.Normal;
 
-        public bool isPlaying => timeMode != 0;
+        public bool isPlaying => timeMode != (int)TimeMode.Pause;
 
         void OnEnable()
         {
@@ -57,12 +57,12 @@ namespace DroneDepot{
 
         public void Pause()
         {
-            view.SetTimeMode(0);
+            view.SetTimeMode((int)TimeMode.Pause);
         }
 
         public void Play()
         {
-            view.SetTimeMode(1);
+            view.SetTimeMode((int)TimeMode.Normal);
         }
     }
 }
