@@ -68,15 +68,15 @@ namespace DroneDepot
                 pie.fillAmount = Mathf.Max(CompanyController.I.state.marketShare, 0.01f);
             }
 
-            int totalWagesInCents = 0;
+            int totalWages = 0;
             foreach (HumanState human in CompanyController.I.state.humans)
             {
-                totalWagesInCents += human.wage;
+                totalWages += human.wage;
             }
 
             // Estimates a month as 30 days of the average daily profit.
-            int gameMonthlyProfitsExpenses = Mathf.RoundToInt(CompanyController.I.state.GetAverageDailyProfits() * 30);
-            tempField.text = $"(Monthly Profits: ~{gameMonthlyProfitsExpenses}D | Monthy Expenses: -{totalWagesInCents}D)";
+            int monthlyProfits = Mathf.RoundToInt(CompanyController.I.state.GetAverageDailyProfits() * 30);
+            tempField.text = $"(Monthly Profits: ~{monthlyProfits}D | Monthy Expenses: -{totalWages}D)";
 
         }
 
