@@ -17,7 +17,7 @@ namespace DroneDepot
             {
                 // Each substructure lands on the grid cell under its own origin, at level 0,
                 // facing the parent's forward.
-                substructure.Spawn(substructure, structureThis.grid.GetCell(structureThis.grid.WorldToCoords(substructure.transform.TransformPoint(new Vector3(0f, 0f, 0f)), 0)), structureThis.forward);
+                substructure.Spawn(substructure, structureThis.grid.GetCell(structureThis.grid.WorldToCoords(substructure.transform.TransformPoint(Vector3.zero), 0)), structureThis.forward);
             }
         }
         
