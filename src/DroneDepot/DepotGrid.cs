@@ -112,12 +112,12 @@ namespace DroneDepot
             }
 
             var self = pending.gameObject;
-            var obj = pending.cell.depotObject;
-            if (obj != null && !IsPartOf(obj, self))
+            var depotObject = pending.cell.depotObject;
+            if (depotObject != null && !IsPartOf(depotObject, self))
             {
                 // The placed copy is asked when there is one: it is awake, the prefab may not be.
                 var builder = self != null ? self.GetComponent<Structure>() : pending.prefab;
-                if (obj is Structure || !(builder is IDepotObjectContainer container) || !container.CanAddObject(obj, Vector3Int.zero))
+                if (depotObject is Structure || !(builder is IDepotObjectContainer container) || !container.CanAddObject(depotObject, Vector3Int.zero))
                 {
                     return false;
                 }

@@ -324,9 +324,9 @@ namespace DroneDepot
                     // they fit.
                     var placeOK = !cell.isOccupied;
 
-                    if (grabEntity is DepotObject obj)
+                    if (grabEntity is DepotObject depotObject)
                     {
-                        placeOK = cell.GetTopContainer().CanAddObject(obj, Vector3Int.zero);
+                        placeOK = cell.GetTopContainer().CanAddObject(depotObject, Vector3Int.zero);
                     }
 
                     gridCursor.SetActive(placeOK);
