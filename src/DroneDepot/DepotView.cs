@@ -214,12 +214,12 @@ namespace DroneDepot
             if (isValidPlacement)
             {
                 SetOutlineBehavior(OutlineBehavior.FillLight);
-                pendingStructure.outline.color = 0;
+                pendingStructure.outline.color = (int)OutlineColor.White;
             }
             else
             {
                 SetOutlineBehavior(OutlineBehavior.FillHeavy);
-                pendingStructure.outline.color = 1;
+                pendingStructure.outline.color = (int)OutlineColor.Red;
 
                 // The stamp and sound fire only on the first frame of a press, not on every frame
                 // the placement stays invalid.
@@ -294,7 +294,7 @@ namespace DroneDepot
                 cell = hoverEntity.cell;
             }
 
-            grabEntity.outline.color = 0;
+            grabEntity.outline.color = (int)OutlineColor.White;
 
             // A click ends the grab, except on the frame the grab began.
             var isReleased = pointer.isClick && !grabbedThisFrame;
@@ -324,16 +324,16 @@ namespace DroneDepot
                     // they fit.
                     var placeOK = !cell.isOccupied;
 
-                    if (grabEntity is DepotObject obj)
+                    if (grabEntity is DepotObject depotObject)
                     {
-                        placeOK = cell.GetTopContainer().CanAddObject(obj, Vector3Int.zero);
+                        placeOK = cell.GetTopContainer().CanAddObject(depotObject, Vector3Int.zero);
                     }
 
                     gridCursor.SetActive(placeOK);
 
                     if (!placeOK)
                     {
-                        grabEntity.outline.color = 1;
+                        grabEntity.outline.color = (int)OutlineColor.Red;
                     }
                 }
             }
@@ -425,7 +425,7 @@ namespace DroneDepot
                                 {
                                     if (pointer.lifetime > dragTime || pointer.hasMoved)
                                     {
-                                        GrabObject(highlightEntity as IDepotGrabEntity);
+                                        GrabObject(grabEntity);
                                     }
                                 }
                             }
@@ -563,13 +563,13 @@ namespace DroneDepot
 
                 // Colour 0 marks an entity that can be grabbed now, 1 one that is grabbable but
                 // blocked.
-                highlightEntity.outline.color = editEntity.canGrab ? 0 : 1;
+                highlightEntity.outline.color = (int)(editEntity.canGrab ? OutlineColor.White : OutlineColor.Red);
 
                 SetOutlineBehavior(OutlineBehavior.Outline);
             }
             else
             {
-                highlightEntity.outline.color = 0;
+                highlightEntity.outline.color = (int)OutlineColor.White;
 
                 SetOutlineBehavior(OutlineBehavior.FillLight);
 
@@ -659,7 +659,7 @@ namespace DroneDepot
 
             // Movement
 
-            var buttonPressed = VodeoInput.I.GetAction("Move");
+            var moveAction = VodeoInput.I.GetAction("Move");
 
             var moveDir = VodeoInput.I.GetActionVector("Move");
             
@@ -673,7 +673,7 @@ namespace DroneDepot
             {
                 if(moveDir.y > 0f)
                 {
-                    var down = VodeoInput.I.IsActionDown(buttonPressed);
+                    var down = VodeoInput.I.IsActionDown(moveAction);
                     if (down) 
                     { 
                         // A new press starts at the minimum speed scaled by stick magnitude;
@@ -691,7 +691,7 @@ namespace DroneDepot
                 }
                 else if(moveDir.y < 0f)
                 {
-                    if (VodeoInput.I.IsActionDown(buttonPressed)) { camVel.y = -camMinSpeed * Mathf.Abs(moveDir.y); }
+                    if (VodeoInput.I.IsActionDown(moveAction)) { camVel.y = -camMinSpeed * Mathf.Abs(moveDir.y); }
                     if (camVel.y <= 0)
                     {
                         camVel.y -= camAccel * Time.unscaledDeltaTime * Mathf.Abs(moveDir.y);
@@ -708,7 +708,7 @@ namespace DroneDepot
 
                 if (moveDir.x > 0f)
                 {
-                    if (VodeoInput.I.IsActionDown(buttonPressed)) { camVel.x = camMinSpeed * Mathf.Abs(moveDir.x); }
+                    if (VodeoInput.I.IsActionDown(moveAction)) { camVel.x = camMinSpeed * Mathf.Abs(moveDir.x); }
                     if (camVel.x >= 0)
                     {
                         camVel.x += camAccel * Time.unscaledDeltaTime * Mathf.Abs(moveDir.x);
@@ -720,7 +720,7 @@ namespace DroneDepot
                 }
                 else if (moveDir.x < 0f)
                 {
-                    if (VodeoInput.I.IsActionDown(buttonPressed)) { camVel.x = -camMinSpeed * Mathf.Abs(moveDir.x); }
+                    if (VodeoInput.I.IsActionDown(moveAction)) { camVel.x = -camMinSpeed * Mathf.Abs(moveDir.x); }
                     if (camVel.x <= 0)
                     {
                         camVel.x -= camAccel * Time.unscaledDeltaTime * Mathf.Abs(moveDir.x);
@@ -765,11 +765,11 @@ namespace DroneDepot
                 pendingStructure.transform.rotation = DepotGrid.GetQuaternion(pendingStructure.rotation);
 
                 // Layer 2 is applied to the whole preview hierarchy.
-                VoHelp.SetLayerRecursive(pendingStructure.gameObject, 2);
+                VoHelp.SetLayerRecursive(pendingStructure.gameObject, (int)GameLayer.IgnoreRaycast);
 
                 var outline = pendingStructure.outline;
 
-                if ((bool)outline)
+                if (outline)
                 {
                     outline.enabled = true;
                 }
