@@ -147,7 +147,7 @@ namespace DroneDepot
                 // Usage is split evenly over the motors and scaled up by each motor's inverse
                 // efficiency. When there are no motors this loop does nothing, so there is no
                 // division by zero.
-                driver.powerUsagePerTick = Mathf.RoundToInt((totalCapactity * this.speed / (float)drivers.Count) * (1f/driver.efficiency));
+                driver.powerUsagePerTick = Mathf.RoundToInt((totalCapactity * this.speed / drivers.Count) * (1f/driver.efficiency));
             }
         }
     }

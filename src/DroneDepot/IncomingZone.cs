@@ -95,7 +95,7 @@ namespace DroneDepot
 
             // spawningObject is set only during this spawn, so CanAddObject accepts only the
             // product being created here.
-            spawningObject = Instantiate((DepotObject)prefab);
+            spawningObject = Instantiate(prefab);
             // Spawn is expected to add the new object to this zone's cell, which reaches AddObject
             // while spawningObject is still set.
             spawningObject.Spawn(prefab, cell, Vector3Int.zero);

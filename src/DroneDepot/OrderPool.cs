@@ -62,7 +62,7 @@ namespace DroneDepot
       }
       // Rises toward 1 with more scanned, unordered products; 0 products give chance 0. Example:
       // 20 products at weight 0.05 give 0.5, times share 0.1 gives 0.05, times 0.85 gives 0.0425.
-      float chance = 1-(float)(1.0f/((products * productNumberWeight) + 1.0f));
+      float chance = 1-(1.0f/((products * productNumberWeight) + 1.0f));
       chance = chance*marketShare;
       chance = chance*chanceWeight;
 
@@ -145,10 +145,10 @@ namespace DroneDepot
         {
           if(isScanned == true)
           {
-            if((int)data.scannedAmount > 0)
+            if(data.scannedAmount > 0)
             {
               // Ordering more products than can exist
-              if((int)data.orderAmount < (int)data.scannedAmount)
+              if(data.orderAmount < data.scannedAmount)
               {
                 myDeck.Add(id, data.demand);
               }
@@ -170,7 +170,7 @@ namespace DroneDepot
           ProductData data = productPool.allProductData[index];
           // Checked again on each draw because earlier picks in this loop may have used up the
           // product.
-          if((int)data.orderAmount < (int)data.scannedAmount && isOrdered == false)
+          if(data.orderAmount < data.scannedAmount && isOrdered == false)
           {
             tempList.Add(id);
             tempListObjects.Add(productPool.generatedProducts[productPool.GetGeneratedProductIndex(id)].productObject);
@@ -239,8 +239,8 @@ namespace DroneDepot
     int GetProductsAvailable(int dataIndex)
     {
       int productsAvailable = 0;
-      productsAvailable += (int)productPool.allProductData[dataIndex].scannedAmount;
-      productsAvailable -= (int)productPool.allProductData[dataIndex].orderAmount;
+      productsAvailable += productPool.allProductData[dataIndex].scannedAmount;
+      productsAvailable -= productPool.allProductData[dataIndex].orderAmount;
       return productsAvailable;
     }
 

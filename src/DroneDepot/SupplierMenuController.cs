@@ -232,7 +232,7 @@ namespace DroneDepot{
             var content = GetComponentInChildren<ScrollRect>(true).content.gameObject;
                 foreach (var supplier in suppliers){
                     if (needText){
-                        GameObject tempText = Instantiate(textTemplate) as GameObject;
+                        GameObject tempText = Instantiate(textTemplate);
                         generatedObjects.Add(tempText);
                         tempText.SetActive(true);
                         tempText.GetComponent<SupplierMenuText>().controller = this;
@@ -244,7 +244,7 @@ namespace DroneDepot{
 
                     if(needButtons){
                         supplierButton.index = supplier.index;
-                        GameObject tempButton = Instantiate(buttonTemplate) as GameObject;
+                        GameObject tempButton = Instantiate(buttonTemplate);
                         generatedObjects.Add(tempButton);
                         tempButton.SetActive(true);
                         tempButton.GetComponent<SupplierMenuButton>().controller = this;
