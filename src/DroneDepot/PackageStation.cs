@@ -147,7 +147,6 @@ namespace DroneDepot {
 					// A new package starts only for a product of the order this station reserved.
 					if (!activePackage && reservedorder == OrderPool.I.GetOrderForProduct(product.state.id)) {
 
-						OrderState orderState = OrderPool.I.GetOrderForProduct(product.state.id);
 						smokeEffect.SetActive(true);
 						await CompanyController.I.WaitUntilTick();
 						await CompanyController.I.WaitUntilTick();

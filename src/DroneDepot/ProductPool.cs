@@ -136,8 +136,7 @@ namespace DroneDepot{
         public string GenerateID(){
             Guid guid = System.Guid.NewGuid();
             // The "N" format gives 32 hex digits with no hyphens.
-            string myString = guid.ToString("N");
-            return myString;
+            return guid.ToString("N");
         }
 
         public void PrintAllGeneratedProducts(){

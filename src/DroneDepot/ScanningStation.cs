@@ -65,8 +65,6 @@ namespace DroneDepot {
 		async void ScanProduct(Worker worker, DepotObject depotObject) {
 			isScanning = true;
 			try {
-				var productPos = depotObject.transform.position;
-
 				await CompanyController.I.WaitUntilTick();
 				await CompanyController.I.WaitUntilTick();
 				await CompanyController.I.WaitUntilTick();
