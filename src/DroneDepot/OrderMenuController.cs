@@ -91,15 +91,12 @@ namespace DroneDepot
       // using the order's current rating, truncated to int.
       foreach(string pid in order.productInfo)
       {
-        int i = 0;
         int index = productPool.GetIndexFromId(pid);
-        string[] temp = new string[]{pid};
-        int supply = productPool.allProductData[index].supplier;
+        int supplier = productPool.allProductData[index].supplier;
         Debug.Log("Removing order: " + pid);
-        supplierMenu.ChangeDepotAmount(index, -1, temp);
+        supplierMenu.ChangeDepotAmount(index, -1, new string[]{pid});
         productPool.allProductData[index].orderAmount.Lose(1);
-        i = (int)order.timeInfo[2];
-        supplierMenu.AddSupplierFee(supply, i);
+        supplierMenu.AddSupplierFee(supplier, (int)order.timeInfo[2]);
       }
       // Order is removed only after all its products are processed.
       orderPool.allOrders.Remove(order);
