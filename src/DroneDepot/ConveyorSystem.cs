@@ -94,7 +94,7 @@ namespace DroneDepot
         {
             float maxAllowedSpeed = float.MaxValue;
             float totalPower = 0;
-            float totalCapactity = 0;
+            float totalObjects = 0;
 
             foreach (Driver driver in drivers)
             {
@@ -107,7 +107,7 @@ namespace DroneDepot
 
             foreach (Conveyor conveyor in conveyors)
             {
-                totalCapactity += conveyor.GetObjects().Count();
+                totalObjects += conveyor.GetObjects().Count();
             }
 
             if (totalPower == 0)
@@ -115,7 +115,7 @@ namespace DroneDepot
                 //~ no drivers
                 this.speed = 0f;
             }
-            else if (totalCapactity == 0)
+            else if (totalObjects == 0)
             {
                 //~ no objects on conveyors
                 this.speed = maxAllowedSpeed;
@@ -124,7 +124,7 @@ namespace DroneDepot
             {
                 // Total power per carried item is compared against the minimum; below it the belts
                 // stop.
-                float speed = totalPower / totalCapactity;
+                float speed = totalPower / totalObjects;
                 if (speed < Driver.minPowerPerKg)
                 {
                     speed = 0f;
@@ -147,7 +147,7 @@ namespace DroneDepot
                 // Usage is split evenly over the motors and scaled up by each motor's inverse
                 // efficiency. When there are no motors this loop does nothing, so there is no
                 // division by zero.
-                driver.powerUsagePerTick = Mathf.RoundToInt((totalCapactity * this.speed / drivers.Count) * (1f/driver.efficiency));
+                driver.powerUsagePerTick = Mathf.RoundToInt((totalObjects * this.speed / drivers.Count) * (1f/driver.efficiency));
             }
         }
     }
