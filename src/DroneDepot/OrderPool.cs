@@ -128,7 +128,7 @@ namespace DroneDepot
     void AddProductstoOrderList()
     {
       // Integer Random.Range excludes max, so min 1 and max 4 give 1 to 3 products.
-      int numOfOrders = ReturnOrderTotal(orderMax, orderMin);
+      int numOfProducts = ReturnOrderTotal(orderMax, orderMin);
       myDeck = new VoDeck<string>(1);
       myDeck.removeDraws = true;
       tempList.Clear();
@@ -157,11 +157,11 @@ namespace DroneDepot
         }
       }
       myDeck.Shuffle();
-      if(numOfOrders > 0)
+      if(numOfProducts > 0)
       {
-        // Loop ends once numOfOrders ids are picked or no stock is left; draws that fail the check
+        // Loop ends once numOfProducts ids are picked or no stock is left; draws that fail the check
         // are skipped.
-        while(tempList.Count < numOfOrders)
+        while(tempList.Count < numOfProducts)
         {
           string id = myDeck.Draw();
           int index = productPool.GetIndexFromId(id);
