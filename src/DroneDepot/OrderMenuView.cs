@@ -43,7 +43,7 @@ namespace DroneDepot
       {
         // Order number is the position in allOrders, so numbers shift when an earlier order is
         // removed.
-        int o = 0;
+        int orderNumber = 0;
         foreach(OrderState order in orderPool.allOrders)
         {
           string list = "";
@@ -61,13 +61,13 @@ namespace DroneDepot
             list += productPool.allProductData[index].name +" "+id+", ";
           }
 
-          GameObject prefab = Instantiate(textTemplate);
-          generatedObjects.Add(prefab);
-          prefab.SetActive(true);
-          prefab.transform.SetParent(content.transform, false);
-          prefab.GetComponent<TextMeshProUGUI>().text = "Order#: "+o +"\nItems: "+list
+          GameObject item = Instantiate(textTemplate);
+          generatedObjects.Add(item);
+          item.SetActive(true);
+          item.transform.SetParent(content.transform, false);
+          item.GetComponent<TextMeshProUGUI>().text = "Order#: "+orderNumber +"\nItems: "+list
             +" # of items: "+numOfProducts +" Time: "+ time+" Rating: "+rating;
-          o++;
+          orderNumber++;
         }
       }
       else
