@@ -141,13 +141,13 @@ namespace DroneDepot{
         /// that do not fit are dropped. A zero or negative amount with ids lowers the depot count
         /// and removes those units.
         /// </summary>
-        public void ChangeDepotAmount(int i, int amount, string[] idArray = null){
+        public void ChangeDepotAmount(int dataIndex, int amount, string[] idArray = null){
             if (amount > 0){
                 bool incomingZonesAvailable = CheckIncomingZonesAvailable();
                 for (int j = 0; j < amount; j++){
                     if(incomingZonesAvailable){
-                        productPool.allProductData[i].depotAmount.Gain(1);
-                        ProductState product = productPool.AddProductToGeneratedList(i);
+                        productPool.allProductData[dataIndex].depotAmount.Gain(1);
+                        ProductState product = productPool.AddProductToGeneratedList(dataIndex);
                         depotController.ReceiveProduct(product);
                     
                         onProductSpawns?.Invoke(); //current product type display
@@ -161,7 +161,7 @@ namespace DroneDepot{
             else if(idArray != null){
                 // Lose expects a positive count.
                 amount = Mathf.Abs(amount);
-                productPool.allProductData[i].depotAmount.Lose(amount);
+                productPool.allProductData[dataIndex].depotAmount.Lose(amount);
                 for (int AmtToSend = 0; AmtToSend < amount; AmtToSend++)
                     {
                         foreach(string ID in idArray)
