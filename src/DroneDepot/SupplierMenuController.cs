@@ -260,8 +260,8 @@ namespace DroneDepot{
         }
 
         public void ClearPrefabs(List<GameObject> list){
-        foreach (GameObject supplier in list){
-                Destroy(supplier);
+        foreach (GameObject item in list){
+                Destroy(item);
             }
             list.Clear();
         }
