@@ -41,9 +41,9 @@ namespace DroneDepot
         {
         }
         
-        void OnToggle(bool flag)
+        void OnToggle(bool isOn)
         {
-            panelObject.SetActive(flag);
+            panelObject.SetActive(isOn);
         }
 
         void OnClickNewJob()

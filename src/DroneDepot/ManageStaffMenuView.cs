@@ -69,9 +69,9 @@ namespace DroneDepot
             gameObject.SetActive(false);
         }
         
-        void OnToggleHire(bool flag)
+        void OnToggleHire(bool isOn)
         {
-            if (flag)
+            if (isOn)
             {
                 // Open/Close are not awaited here, so tab switches run their animations alongside
                 // each other.
@@ -84,9 +84,9 @@ namespace DroneDepot
             }
         }
         
-        void OnToggleStaff(bool flag)
+        void OnToggleStaff(bool isOn)
         {
-            if (flag)
+            if (isOn)
             {
                 staffView.Open();
                 currentView = staffView;
