@@ -22,15 +22,15 @@ namespace DroneDepot {
 				pEnd = startingPoint + objectSize;
 				var atPosition = depotObject.conveyable.atPosition;
 				var objectHalfSize = depotObject.conveyable.size * 0.5f;
-				var o1 = atPosition - objectHalfSize;
-				var o2 = atPosition + objectHalfSize;
+				var objectMin = atPosition - objectHalfSize;
+				var objectMax = atPosition + objectHalfSize;
 
-				if (o1 >= startingPoint && o1 <= pEnd)
-					startingPoint = o2;
-				if (o2 >= startingPoint && o2 <= pEnd)
-					startingPoint = o2;
-				if (o1 <= startingPoint && o2 >= pEnd)
-					startingPoint = o2;
+				if (objectMin >= startingPoint && objectMin <= pEnd)
+					startingPoint = objectMax;
+				if (objectMax >= startingPoint && objectMax <= pEnd)
+					startingPoint = objectMax;
+				if (objectMin <= startingPoint && objectMax >= pEnd)
+					startingPoint = objectMax;
 			}
 
 			pEnd = startingPoint + objectSize;
