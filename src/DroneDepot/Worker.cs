@@ -154,11 +154,11 @@ namespace DroneDepot {
         }
 
         private void HaveAccident() {
-            var pre = accidentPrefab.GetComponent<DepotObject>();
-            if (currentCell.CanAddObject(pre, new Vector3Int(1,0,0))){
-                var newobj = Instantiate<DepotObject>(pre);
-                  newobj.transform.position = depot.grid.CoordsToWorld(currentCell.coords);
-                newobj.Spawn(newobj, currentCell, new Vector3Int(0, 0, 0));
+            var prefabObject = accidentPrefab.GetComponent<DepotObject>();
+            if (currentCell.CanAddObject(prefabObject, new Vector3Int(1,0,0))){
+                var accident = Instantiate<DepotObject>(prefabObject);
+                  accident.transform.position = depot.grid.CoordsToWorld(currentCell.coords);
+                accident.Spawn(accident, currentCell, new Vector3Int(0, 0, 0));
                 bladderFill = 0;
             }
         }
