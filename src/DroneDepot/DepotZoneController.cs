@@ -133,11 +133,11 @@ namespace DroneDepot
             // With no target product, the whole zone is the destination.
             if (string.IsNullOrEmpty(taskData.targetId))
             {
-                var t = new TransportTarget();
+                var zoneTarget = new TransportTarget();
 
-                t.zone = zone;
+                zoneTarget.zone = zone;
 
-                return t;
+                return zoneTarget;
             }
 
             var target = new TransportTarget();
