@@ -31,7 +31,7 @@ namespace DroneDepot
         }
         public override void OnTick()
         {
-            var allObjets = container.GetObjects();
+            var allObjects = container.GetObjects();
             if(targetId != null)
             {
                 // Checks one shuffled candidate per tick, so a container of n objects needs up to
@@ -65,14 +65,14 @@ namespace DroneDepot
                 }
             }else
             {
-                if(allObjets.Length == 0)
+                if(allObjects.Length == 0)
                 {
                     state = SubtaskState.Failed;
                     Stop();
                     return;
                 }
                 // Without a target id the first object is taken, whatever its kind.
-                var targetObject = allObjets[0];
+                var targetObject = allObjects[0];
                 container.RemoveObject(targetObject);
                 worker.AddObject(targetObject, Vector3Int.zero);
                 state = SubtaskState.Complete;
