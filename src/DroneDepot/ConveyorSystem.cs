@@ -25,9 +25,6 @@ namespace DroneDepot
         public void ComputeConnectivity( Structure structure)
         {
             //~ searching for conveyors from one node
-            Vector3Int forward = DepotGrid.GetForward(0);
-            Vector3Int right = DepotGrid.GetRight(0);
-            
             HashSet<Structure> structures = new HashSet<Structure>();
             structures.Add(structure);
             
