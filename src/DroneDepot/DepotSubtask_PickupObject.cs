@@ -81,7 +81,7 @@ namespace DroneDepot
         }
         public override string ToString()
         {
-            return $"DepotSubtask_PickupObject";
+            return "DepotSubtask_PickupObject";
         }
     }
 }
