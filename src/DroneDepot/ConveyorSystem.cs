@@ -25,9 +25,6 @@ namespace DroneDepot
         public void ComputeConnectivity( Structure structure)
         {
             //~ searching for conveyors from one node
-            Vector3Int forward = DepotGrid.GetForward(0);
-            Vector3Int right = DepotGrid.GetRight(0);
-            
             HashSet<Structure> structures = new HashSet<Structure>();
             structures.Add(structure);
             
@@ -94,7 +91,7 @@ namespace DroneDepot
         {
             float maxAllowedSpeed = float.MaxValue;
             float totalPower = 0;
-            float totalCapactity = 0;
+            float totalObjects = 0;
 
             foreach (Driver driver in drivers)
             {
@@ -107,7 +104,7 @@ namespace DroneDepot
 
             foreach (Conveyor conveyor in conveyors)
             {
-                totalCapactity += conveyor.GetObjects().Count();
+                totalObjects += conveyor.GetObjects().Count();
             }
 
             if (totalPower == 0)
@@ -115,7 +112,7 @@ namespace DroneDepot
                 //~ no drivers
                 this.speed = 0f;
             }
-            else if (totalCapactity == 0)
+            else if (totalObjects == 0)
             {
                 //~ no objects on conveyors
                 this.speed = maxAllowedSpeed;
@@ -124,7 +121,7 @@ namespace DroneDepot
             {
                 // Total power per carried item is compared against the minimum; below it the belts
                 // stop.
-                float speed = totalPower / totalCapactity;
+                float speed = totalPower / totalObjects;
                 if (speed < Driver.minPowerPerKg)
                 {
                     speed = 0f;
@@ -147,7 +144,7 @@ namespace DroneDepot
                 // Usage is split evenly over the motors and scaled up by each motor's inverse
                 // efficiency. When there are no motors this loop does nothing, so there is no
                 // division by zero.
-                driver.powerUsagePerTick = Mathf.RoundToInt((totalCapactity * this.speed / (float)drivers.Count) * (1f/driver.efficiency));
+                driver.powerUsagePerTick = Mathf.RoundToInt((totalObjects * this.speed / drivers.Count) * (1f/driver.efficiency));
             }
         }
     }
