@@ -35,7 +35,7 @@ namespace DroneDepot
 
             worker.RemoveObject(obj);
             container.AddObject(obj, direction);
-            obj.gameObject.SetLayerRecursive(8);
+            obj.gameObject.SetLayerRecursive((int)GameLayer.HoverEntity);
             state = SubtaskState.Complete;
         }
 

@@ -300,7 +300,7 @@ namespace DroneDepot {
             var obj = holdingObject;
             RemoveObject(obj);
             onCell.AddObject(obj, Vector3Int.zero);
-            obj.gameObject.SetLayerRecursive(8);
+            obj.gameObject.SetLayerRecursive((int)GameLayer.HoverEntity);
         }
 
         //
@@ -325,7 +325,7 @@ namespace DroneDepot {
             if (isHoldingObject) {
                 DropObject(cell);
             }
-            gameObject.SetLayerRecursive(2);
+            gameObject.SetLayerRecursive((int)GameLayer.IgnoreRaycast);
             LeaveCell();
         }
 
@@ -334,7 +334,7 @@ namespace DroneDepot {
         /// </summary>
         public void Release(Cell onCell) {
             isGrabbed = false;
-            gameObject.SetLayerRecursive(8);
+            gameObject.SetLayerRecursive((int)GameLayer.HoverEntity);
             if (!onCell.doesBlockPath) {
                 EnterCell(onCell);
                 transform.position = currentCell.floor.transform.position;
